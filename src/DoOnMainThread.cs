@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DoOnMainThread : MonoBehaviour
+{
+    public static readonly Queue<System.Action> ExecuteOnMainThread = new Queue<System.Action>();
+
+    public virtual void Update()
+    {
+        while (ExecuteOnMainThread.Count > 0)
+        {
+
+            ExecuteOnMainThread.Dequeue().Invoke();
+        }
+    }
+}
