@@ -25,7 +25,7 @@ public class BoardingTutorialUserControlsA320 : UserControls
 
 	public static int stereoShift = 35;
 	private const int MaxBehaviors = 9;
-	private MelmevelEnums.InputDevice myInputDevice;
+	private ElevaidEnums.InputDevice myInputDevice;
 	private List<PersonBehaviorType> avaiableBehaviors;
 	private BoardingTutorialPhase currentPhase = BoardingTutorialPhase.Beginning;
 	private BoardingTutorialPhase prevPhase = BoardingTutorialPhase.End;
@@ -119,11 +119,11 @@ public class BoardingTutorialUserControlsA320 : UserControls
 
 		if (PlayerPrefs.GetString("InputDevice").Equals("XboxController"))
 		{
-			myInputDevice = MelmevelEnums.InputDevice.XboxController;
+			myInputDevice = ElevaidEnums.InputDevice.XboxController;
 		}
 		else
 		{
-			myInputDevice = MelmevelEnums.InputDevice.MouseAndKeyboard;
+			myInputDevice = ElevaidEnums.InputDevice.MouseAndKeyboard;
 		}
 		currentSelection = 0;
 		dpadEnabled = true;
@@ -165,15 +165,15 @@ public class BoardingTutorialUserControlsA320 : UserControls
 		RectTransform panelRectTransform = GameObject.Find("BehaviorPanel").GetComponent<RectTransform>();
 		switch (myOutputDevice)
 		{
-			case MelmevelEnums.OutputDevice.DesktopMonitor:
+			case ElevaidEnums.OutputDevice.DesktopMonitor:
 				rectTransform.localPosition = new Vector3(0f, 0f, 1.1f);
 				panelRectTransform.offsetMin = new Vector2(panelRectTransform.offsetMin.x, -50f);
 				break;
-			case MelmevelEnums.OutputDevice.OculusRift:
+			case ElevaidEnums.OutputDevice.OculusRift:
 				rectTransform.localPosition = new Vector3(0f, 0f, 0.75f);
 				panelRectTransform.offsetMin = new Vector2(panelRectTransform.offsetMin.x, -120f);
 				break;
-			case MelmevelEnums.OutputDevice.SonyHMD:
+			case ElevaidEnums.OutputDevice.SonyHMD:
 				rectTransform.localPosition = new Vector3(0f, 0f, 1.6f);
 				panelRectTransform.offsetMin = new Vector2(panelRectTransform.offsetMin.x, -20f);
 				break;
@@ -462,7 +462,7 @@ public class BoardingTutorialUserControlsA320 : UserControls
 		{
 			disabledTime += Time.deltaTime;
 
-			if (myOutputDevice == MelmevelEnums.OutputDevice.DesktopMonitor || myOutputDevice == MelmevelEnums.OutputDevice.MobileDisplay || forceHeadRotation)
+			if (myOutputDevice == ElevaidEnums.OutputDevice.DesktopMonitor || myOutputDevice == ElevaidEnums.OutputDevice.MobileDisplay || forceHeadRotation)
 			{
 				// disabledTime is used directly as the Slerp factor, so the camera reaches its
 				// placeholder about one second after interaction is disabled.
@@ -478,7 +478,7 @@ public class BoardingTutorialUserControlsA320 : UserControls
 		}
 		else
 		{
-			if (myOutputDevice == MelmevelEnums.OutputDevice.DesktopMonitor || myOutputDevice == MelmevelEnums.OutputDevice.MobileDisplay)
+			if (myOutputDevice == ElevaidEnums.OutputDevice.DesktopMonitor || myOutputDevice == ElevaidEnums.OutputDevice.MobileDisplay)
 			{
 				enabledTime += Time.deltaTime;
 			}
@@ -494,12 +494,12 @@ public class BoardingTutorialUserControlsA320 : UserControls
 			{
 				switch (myOutputDevice)
 				{
-					case MelmevelEnums.OutputDevice.SonyHMD:
+					case ElevaidEnums.OutputDevice.SonyHMD:
 						break;
-					case MelmevelEnums.OutputDevice.OculusRift:
+					case ElevaidEnums.OutputDevice.OculusRift:
 						break;
-					case MelmevelEnums.OutputDevice.DesktopMonitor:
-					case MelmevelEnums.OutputDevice.MobileDisplay:
+					case ElevaidEnums.OutputDevice.DesktopMonitor:
+					case ElevaidEnums.OutputDevice.MobileDisplay:
 						if (CrossPlatformInputManager.GetAxis("HorizontalR") != 0 || CrossPlatformInputManager.GetAxis("VerticalR") != 0)
 						{
 							rotationX += CrossPlatformInputManager.GetAxis("HorizontalR") * rXSensitivity * Time.deltaTime;
@@ -546,22 +546,22 @@ public class BoardingTutorialUserControlsA320 : UserControls
 				Quaternion xQuaternion = Quaternion.identity;
 				switch (myOutputDevice)
 				{
-					case MelmevelEnums.OutputDevice.SonyHMD:
+					case ElevaidEnums.OutputDevice.SonyHMD:
 						if (CrossPlatformInputManager.GetAxis("HorizontalR") != 0)
 						{
 							myTransform.Rotate(0f, CrossPlatformInputManager.GetAxis("HorizontalR") * rXSensitivity * Time.deltaTime, 0f);
 						}
 						xQuaternion = Quaternion.Euler(new Vector3(-rotationY, 0f, 0f));
 						break;
-					case MelmevelEnums.OutputDevice.OculusRift:
+					case ElevaidEnums.OutputDevice.OculusRift:
 						if (CrossPlatformInputManager.GetAxis("HorizontalR") != 0)
 						{
 							myTransform.Rotate (0f, CrossPlatformInputManager.GetAxis("HorizontalR") * rXSensitivity * Time.deltaTime, 0f);
 						}
 						xQuaternion = Quaternion.Euler (new Vector3(-rotationY, 0f, 0f));
 						break;
-					case MelmevelEnums.OutputDevice.DesktopMonitor:
-					case MelmevelEnums.OutputDevice.MobileDisplay:
+					case ElevaidEnums.OutputDevice.DesktopMonitor:
+					case ElevaidEnums.OutputDevice.MobileDisplay:
 						if (CrossPlatformInputManager.GetAxis ("HorizontalR") != 0 || CrossPlatformInputManager.GetAxis("VerticalR") != 0) 
 						{
 							myTransform.Rotate (0f, CrossPlatformInputManager.GetAxis("HorizontalR") * rXSensitivity * Time.deltaTime, 0f);

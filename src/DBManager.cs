@@ -33,6 +33,8 @@ public class DBManager : MonoBehaviour
 
     private JSONObject content;
 
+    public string serverUrl = "https://data.example/prepareforimpact/prepare_app.php";
+
     void Awake()
     {
         saveDbIndexStr = "saveDbIndex";
@@ -182,7 +184,7 @@ public class DBManager : MonoBehaviour
         headers.Add("Authorization", auth);
 
         byte[] rawData = form.data;
-        string url = "https://data.example/prepareforimpact/prepare_app.php";
+        string url = serverUrl;
         WWW www = new WWW(url, rawData, headers);
         yield return www;
         if (string.IsNullOrEmpty(www.error))

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using Utility;
+using static Utility;
 using System.Collections.Generic;
 
 

@@ -3,7 +3,7 @@ using GooglePlayGames;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
-using Uitils = MelmevelNamespace.MelmevelUtility;
+using Uitils = Utility;
 
 /// <summary>
 /// Shows the active or inactive panel depending on sign-in state and forwards button presses to

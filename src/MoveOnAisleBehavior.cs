@@ -7,7 +7,7 @@ using System.Linq;
 /// Walks a person along the aisle to the "AislePlace" child of its target. It stops for the user,
 /// other people, crew and step cubes. On arrival it switches from NavMeshAgent to NavMeshObstacle.
 /// </summary>
-public class MoveOnAisleBehavior : MelmevelBehavior
+public class MoveOnAisleBehavior : ElevaidBehavior
 {
     public Transform currentDestination;
     public bool stopped;
@@ -17,7 +17,7 @@ public class MoveOnAisleBehavior : MelmevelBehavior
     protected Animator myAnimator;
     protected Person myPerson;
     protected Passenger myPassenger;
-    protected MelmevelLocomotion locomotion;
+    protected ElevaidLocomotion locomotion;
     protected float detectCollisionTime;
 
     public Transform user;
@@ -66,7 +66,7 @@ public class MoveOnAisleBehavior : MelmevelBehavior
         myAnimator.SetBool("OnSeatBlock", false);
         myAnimator.SetInteger("IdleVariant", 0);
 
-        locomotion = new MelmevelLocomotion(myAnimator);
+        locomotion = new ElevaidLocomotion(myAnimator);
         locomotion.Stop();
 
         // Collision checks wait until a path is applied, which resets this to 0.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Schemas;
-using MelmevelEnums;
+using ElevaidEnums;
 using System;
 
 public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
@@ -195,7 +195,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
                         nearbyPassengerAudioSource.Play();
 
                         if (useSubtitles && SubtitleManager.subtitleManagerInstance) {
-                            if (subtitleLanguage == MelmevelSupportedLanguages.Italiano) {
+                            if (subtitleLanguage == ElevaidSupportedLanguages.Italiano) {
                                 SubtitleManager.subtitleManagerInstance.StartNewSubtitle(
                                 "Non hai sentito? Mettiti il giubbotto di salvataggio che trovi sotto il sedile.\\n" +
                                 "Hey! Mettiti il giubbotto!");
@@ -261,7 +261,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
                 nearbyPassenegerAudioSource.Play();
 
                 if (useSubtitles && SubtitleManager.subtitleManagerInstance) {
-                    if (subtitleLanguage == MelmevelSupportedLanguages.Italiano) {
+                    if (subtitleLanguage == ElevaidSupportedLanguages.Italiano) {
                         SubtitleManager.subtitleManagerInstance.StartNewSubtitle(
                         "Perché hai preso il bagaglio?\\nMollalo! Lascia il bagaglio. Ti rallenta.");
                     } else {
@@ -464,7 +464,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
 								string sub = string.Empty;
 
 								if (useSubtitles) {
-									if (subtitleLanguage == MelmevelSupportedLanguages.Italiano) {
+									if (subtitleLanguage == ElevaidSupportedLanguages.Italiano) {
 										sub = "Da questa parte!\\n" +
 										"Da questa parte, da questa parte.\\n" +
 										"Venite, venite da questa parte!";
@@ -502,7 +502,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
 
 								
 								if (useSubtitles) {
-									if (subtitleLanguage == MelmevelSupportedLanguages.Italiano) {
+									if (subtitleLanguage == ElevaidSupportedLanguages.Italiano) {
 										sub = "Andate in fondo! Sedetevi giù!\\n" +
 										"Da questa parte, andate in fondo, sedetevi giù!";
 									} else {
@@ -691,7 +691,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
                         aSource.Play();
 
                         if (useSubtitles && SubtitleManager.subtitleManagerInstance) {
-                            if (subtitleLanguage == MelmevelSupportedLanguages.Italiano) {
+                            if (subtitleLanguage == ElevaidSupportedLanguages.Italiano) {
                                 SubtitleManager.subtitleManagerInstance.StartNewSubtitle("Non intralciare gli altri! Vieni qui a sederti vicino a noi.");
                             } else {
                                 SubtitleManager.subtitleManagerInstance.StartNewSubtitle("Don't slow down the others! Come here and sit down near us.");

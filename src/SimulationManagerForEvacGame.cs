@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using Schemas = MelmevelNamespace.MelmevelSchemas;
-using Utility = MelmevelNamespace.MelmevelUtility;
 
 /// <summary>
 /// Scenario manager for the evacuation game: starts the run on the first frame, rebuilds effect
@@ -92,12 +90,12 @@ public class SimulationManagerForEvacGame : SimulationManager {
     /// </summary>
     public virtual void BackInTime(EvacGameErrorManager.FatalErrorCause gameOverCause) {
 		// Reinitialize the background audio track.
-        audioSources = new MelmevelAudioSource[emergencyScenario.DynamicData.AudioTracks.Length];
+        audioSources = new ElevaidAudioSource[emergencyScenario.DynamicData.AudioTracks.Length];
         for (int i = 0; i < audioSources.Length; i++) {
             GameObject audioSourceGameObject = GameObject.Find(
 				emergencyScenario.DynamicData.AudioTracks[i].Source.PlaceholderName);
             if (audioSourceGameObject) {
-                audioSources[i] = audioSourceGameObject.GetComponent<MelmevelAudioSource>();
+                audioSources[i] = audioSourceGameObject.GetComponent<ElevaidAudioSource>();
                 audioSources[i].audioEventQueue = new Queue<Schemas.AudioEventType>(emergencyScenario
                     .DynamicData.AudioTracks[i].AudioEvent);
             }

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Utility = MelmevelNamespace.MelmevelUtility;
 
 /// <summary>
 /// Fades child water effects in and raises the water surface and foam once a water evacuation is

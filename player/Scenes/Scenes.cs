@@ -1,0 +1,78 @@
+// The scenes and prefabs the player builds in code, as Unity's scene and prefab files would hold them:
+// the objects, components and inspector values that the scripts look up, under the names they use.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    public static Options Options = new Options();
+
+    public static void RegisterAll()
+    {
+        Engine.RegisterScene("EG_Starter_Mobile", Starter);
+        Engine.RegisterScene("EG_Test", KnowledgeTest);
+        Engine.RegisterPrefab("DBManager", DBManagerPrefab);
+    }
+
+    // ---- the first scene: terms and device profile ----
+    static void Starter()
+    {
+        var starter = Obj("Starter").AddComponent<EvacGameStarterMobile>();
+        var gui = Ui("StarterGUI", Canvas());
+        Label(gui, "TermsText", "By playing you accept the terms of use.");
+        Button(gui, "AcceptButton", starter.AcceptTerms);
+    }
+
+    static GameObject DBManagerPrefab()
+    {
+        var go = Obj("DBManager");
+        go.AddComponent<DBManager>().serverUrl = Options.Server.TrimEnd('/') + "/prepareforimpact/prepare_app.php";
+        go.AddComponent<DoOnMainThread>();
+        return go;
+    }
+
+    // ---- building blocks ----
+    public static GameObject Obj(string name, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+    public static Transform Canvas(string name = "Canvas")
+    {
+        var es = Obj("EventSystem");
+        es.AddComponent<EventSystem>();
+        var c = new GameObject(name, typeof(RectTransform));
+        c.AddComponent<Canvas>();
+        return c.transform;
+    }
+    public static Transform Ui(string name, Transform parent, bool active = true)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go.transform;
+    }
+    public static Text Label(Transform parent, string name, string text = "")
+    {
+        var t = Ui(name, parent).gameObject.AddComponent<Text>();
+        UiInput.Preset(t, text);
+        return t;
+    }
+    public static Image Picture(Transform parent, string name, bool active = true)
+    {
+        return Ui(name, parent, active).gameObject.AddComponent<Image>();
+    }
+    public static Button Button(Transform parent, string name, Action onClick, bool active = true)
+    {
+        var go = Ui(name, parent, active).gameObject;
+        go.AddComponent<Image>();
+        var b = go.AddComponent<Button>();
+        b.onClick.AddListener(() => onClick());
+        return b;
+    }
+    public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+}
