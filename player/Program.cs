@@ -33,7 +33,9 @@ public static class Program
         Application.systemLanguage = options.Language;
         GooglePlayGames.PlayGamesPlatform.RefuseSignIn = options.RefuseSignIn;
         Scenes.RegisterAll();
+        if (options.Scene != Scenes.First) Engine.Build(Scenes.LeftByFirstScene);
         Engine.LoadScene(options.Scene);
+        Engine.Step();
         Engine.Step();
     }
 
@@ -74,7 +76,7 @@ public static class Program
 public class Options
 {
     public string DataDir = "playerdata";
-    public string Scene = "EG_Starter_Mobile";
+    public string Scene = Scenes.First;
     public string Server = "http://127.0.0.1:8642";
     public bool RefuseSignIn, NonFearful;
     public SystemLanguage Language = SystemLanguage.English;

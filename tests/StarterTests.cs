@@ -22,7 +22,7 @@ public class StarterTests
     public void FirstStartShowsTermsWritesProfileAndAcceptingLeadsToTheTest()
     {
         using var run = new GameRun();
-        run.Do("wait 1");
+        run.Until(() => Records(run).Length > 0);
         Assert.NotNull(GameObject.Find("StarterGUI"));
         Assert.Equal("English", PlayerPrefs.GetString("Language"));
         Assert.Equal("High", PlayerPrefs.GetString("MobileQuality"));

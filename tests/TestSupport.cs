@@ -19,6 +19,7 @@ public sealed class GameRun : IDisposable
     // Starts (or starts again, on the same data directory) the player in a scene.
     public void Start(string scene, Action<Options> configure = null)
     {
+        Settle();
         var options = new Options { DataDir = DataDir, Scene = scene, Server = "http://127.0.0.1:9" };
         configure?.Invoke(options);
         Engine.Output = line => { lock (Output) Output.Add(line); };
@@ -26,9 +27,26 @@ public sealed class GameRun : IDisposable
     }
 
     public void Do(params string[] commands) { foreach (var c in commands) Program.Command(c); }
+    // Runs frames until the condition holds (the game's own threads and the network take real time), at most ten real seconds.
+    public void Until(Func<bool> condition)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition() && clock.Elapsed.TotalSeconds < 10) Engine.Step();
+    }
     public bool Printed(string part) { lock (Output) return Output.Any(l => l.Contains(part)); }
     public string Scene => Engine.ActiveScene;
     public string LogFile => Path.Combine(DataDir, "logData.db");
 
-    public void Dispose() { try { Directory.Delete(DataDir, true); } catch (IOException) { } }
+    // A game start is a new process on a device; here they share one, so the last run's file and upload work ends first.
+    static void Settle()
+    {
+        var semaphore = (System.Threading.Semaphore)typeof(DBManager).GetField("semaphore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        for (int i = 0; i < 300 && semaphore != null; i++)
+        {
+            if (DoOnMainThread.ExecuteOnMainThread.Count == 0 && semaphore.WaitOne(0)) { semaphore.Release(); return; }
+            Engine.Step();
+        }
+    }
+
+    public void Dispose() { Settle(); try { Directory.Delete(DataDir, true); } catch (IOException) { } }
 }

@@ -9,10 +9,17 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
     public static Options Options = new Options();
+    public const string First = "EG_Starter_Mobile";
+
+    // What a run that starts in a later scene would have brought from the first scene (the objects that survive loads).
+    public static void LeftByFirstScene()
+    {
+        UnityEngine.Object.Instantiate(Resources.Load("DBManager"));
+    }
 
     public static void RegisterAll()
     {
-        Engine.RegisterScene("EG_Starter_Mobile", Starter);
+        Engine.RegisterScene(First, Starter);
         Engine.RegisterScene("EG_Test", KnowledgeTest);
         Engine.RegisterPrefab("DBManager", DBManagerPrefab);
     }

@@ -16,7 +16,7 @@ namespace UnityEngine
     // A controller as data, built in code by the player, e.g.
     //   var c = new AnimatorController("Person");
     //   c.State("Idle", 1f, loop: true); c.State("Locomotion.WalkRun", 1f, loop: true);
-    //   c.State("SitDown", 2f).Still();  c.State("TurnOnSpot", 1f).Root(0f, null);
+    //   c.State("SitDown", 2f).Still();  c.State("TurnOnSpot", 1f).Root(0f, null);  c.State("SideStepRight", 1f).Moves(new Vector3(0.6f, 0f, 0f));
     //   c.Transition("Idle", "WalkRun").WhenGreater("Speed", 0.1f);
     //   c.Transition("SitDown", "Idle").AtEnd();          c.AnyTransition("Push").WhenTrigger("Push");
     //   c.Default("Idle");  c.Bool("Seated", true);        var layer2 = c.Layer("CrewSpecific");
@@ -91,8 +91,8 @@ namespace UnityEngine
         }
         public AnimatorControllerLayer Default(string stateName) { defaultState = Get(stateName); return this; }
 
-        // A state named so, declared with a length of 1 s if new.
-        AnimatorState Get(string stateName) { return states.FirstOrDefault(x => x.name == stateName) ?? State(stateName); }
+        // The state that name finds (as Find does), else a new one of 1 s.
+        AnimatorState Get(string stateName) { return Find(stateName) ?? State(stateName); }
 
         // Finds a state by name, full path, dotted suffix of the full path, or alias, exact names first.
         public AnimatorState Find(string stateName)
@@ -113,6 +113,7 @@ namespace UnityEngine
         public float speed = 1f;
         public string tag = "";
         public float? rootSpeed, rootTurn;     // root motion overrides (m/s, degrees/s); null reads the parameters
+        public Vector3? rootVelocity;          // root motion in local space (m/s), e.g. a side step; replaces the forward speed
         public readonly List<string> aliases = new List<string>();
         public readonly List<AnimatorStateTransition> transitions = new List<AnimatorStateTransition>();
 
@@ -126,7 +127,9 @@ namespace UnityEngine
         public AnimatorState Speed(float s) { speed = s; return this; }
         // Root motion of this state: a fixed forward speed and/or turn rate in place of the parameters.
         public AnimatorState Root(float? forwardSpeed, float? turnRate) { rootSpeed = forwardSpeed; rootTurn = turnRate; return this; }
-        public AnimatorState Still() { return Root(0f, 0f); }
+        public AnimatorState Still() { rootVelocity = null; return Root(0f, 0f); }
+        // Root motion along a local-space velocity (m/s) for the whole state, e.g. (0.6, 0, 0) for a step to the right.
+        public AnimatorState Moves(Vector3 localVelocity) { rootVelocity = localVelocity; return this; }
 
         internal bool Matches(string n)
         {
@@ -146,7 +149,7 @@ namespace UnityEngine
         public float exitTime = 1f;                    // normalized time of the source
         public float duration = 0.25f;                 // seconds of blend, IsInTransition meanwhile
         public float offset;                           // normalized start time of the destination
-        public bool canTransitionToSelf;               // any-state transitions only
+        public bool canTransitionToSelf;               // any-state only; false by default here (Unity: true), so a held condition does not restart its state
 
         internal AnimatorStateTransition(AnimatorControllerLayer layer, AnimatorState source, AnimatorState destination)
         {
@@ -249,8 +252,8 @@ namespace UnityEngine
         public float speed = 1f;
         public AnimatorCullingMode cullingMode = AnimatorCullingMode.AlwaysAnimate;
         public bool fireEvents = true;
-        public float lookAtWeight { get; private set; }
-        public Vector3 lookAtPosition { get; private set; }
+        internal float lookAtWeight { get; private set; }
+        internal Vector3 lookAtPosition { get; private set; }
 
         sealed class LayerRun
         {
@@ -527,33 +530,40 @@ namespace UnityEngine
         }
         static float Number(AnimatorParam p) { return p == null ? 0f : p.type == AnimatorControllerParameterType.Int ? p.i : p.f; }
 
-        // Root motion rule: forward speed v (m/s) and turn rate w (degrees/s) come from the base layer's state: its
-        // rootSpeed/rootTurn when set, else the float parameters "Speed" and "Direction"; during a transition the two
-        // states' values are blended by its progress. Per update of dt seconds:
-        //   rootRotation = rotation * Euler(0, w*dt, 0);  rootPosition = position + horizontal forward * v*dt.
+        // Root motion rule: the base layer's state gives a forward speed v (m/s) and a turn rate w (degrees/s): its
+        // rootSpeed/rootTurn when set, else the float parameters "Speed" and "Direction"; a state with rootVelocity
+        // moves along that local-space velocity instead of v. During a transition the two states' motions are blended
+        // by its progress. Per update of dt seconds:
+        //   rootRotation = rotation * Euler(0, w*dt, 0);
+        //   rootPosition = position + horizontal forward * v*dt   (or + rotation * rootVelocity * dt).
         void RootMotion(AnimatorController c, float dt)
         {
             var r = runs[0];
-            float v = 0f, w = 0f;
-            if (r.state != null)
-            {
-                float ps = GetFloat(c.speedParameter), pd = GetFloat(c.directionParameter);
-                v = r.state.rootSpeed ?? ps; w = r.state.rootTurn ?? pd;
-                if (r.next != null)
-                {
-                    float k = r.duration <= 0f ? 1f : Mathf.Clamp01(r.elapsed / r.duration);
-                    v = Mathf.Lerp(v, r.next.rootSpeed ?? ps, k);
-                    w = Mathf.Lerp(w, r.next.rootTurn ?? pd, k);
-                }
-            }
             var tf = transform;
             Vector3 fwd = tf.forward; fwd.y = 0f;
             fwd = fwd.sqrMagnitude > 1e-8f ? fwd.normalized : Vector3.zero;
-            deltaPos = fwd * (v * dt);
+            Vector3 vel = Vector3.zero;
+            float w = 0f;
+            if (r.state != null)
+            {
+                float ps = GetFloat(c.speedParameter), pd = GetFloat(c.directionParameter);
+                vel = Velocity(r.state, ps, fwd, tf.rotation); w = r.state.rootTurn ?? pd;
+                if (r.next != null)
+                {
+                    float k = r.duration <= 0f ? 1f : Mathf.Clamp01(r.elapsed / r.duration);
+                    vel = Vector3.Lerp(vel, Velocity(r.next, ps, fwd, tf.rotation), k);
+                    w = Mathf.Lerp(w, r.next.rootTurn ?? pd, k);
+                }
+            }
+            deltaPos = vel * dt;
             deltaRot = Quaternion.Euler(0f, w * dt, 0f);
             rootPos = tf.position + deltaPos;
             rootRot = tf.rotation * deltaRot;
             rootComputed = true;
+        }
+        static Vector3 Velocity(AnimatorState s, float speedParam, Vector3 fwd, Quaternion rot)
+        {
+            return s.rootVelocity.HasValue ? rot * s.rootVelocity.Value : fwd * (s.rootSpeed ?? speedParam);
         }
     }
 

@@ -345,7 +345,24 @@ namespace UnityEngine
         static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction q)
         {
             bool triggers = HitsTriggers(q);
-            return Engine.Live<Collider>().Where(c => c.enabled && (triggers || !c.isTrigger) && ((1 << c.gameObject.layer) & layerMask) != 0);
+            return Colliders().Where(c => (triggers || !c.isTrigger) && ((1 << c.gameObject.layer) & layerMask) != 0);
+        }
+
+        // The enabled colliders on active objects. The list of scene colliders is gathered again each frame and
+        // whenever the number of scene objects changes; enabled, active and the shapes are read at each call.
+        static List<Collider> all = new List<Collider>();
+        static (int frame, int objects) allKey = (-1, -1);
+        internal static void ForgetColliders() { all = new List<Collider>(); allKey = (-1, -1); }
+        internal static IEnumerable<Collider> Colliders()
+        {
+            int count = 0;
+            foreach (var go in Engine.SceneObjects()) count++;
+            if (allKey != (Time.frameCount, count))
+            {
+                all = Engine.SceneObjects().SelectMany(g => g.GetComponents<Collider>()).ToList();
+                allKey = (Time.frameCount, count);
+            }
+            return all.Where(c => c.enabled && Object.IsAlive(c) && c.gameObject.activeInHierarchy);
         }
         static List<RaycastHit> Sweep(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q, bool reportStartOverlaps)
         {
@@ -413,13 +430,13 @@ namespace UnityEngine
         sealed class Entry { public Collider c; public Bounds b; public Rigidbody rb; }
         static Dictionary<(int, int), (Collider a, Collider b, bool trigger)> contacts = new Dictionary<(int, int), (Collider, Collider, bool)>();
 
-        internal static void Register() { contacts = new Dictionary<(int, int), (Collider, Collider, bool)>(); Engine.AddSystem(-100, Step); }
+        internal static void Register() { contacts = new Dictionary<(int, int), (Collider, Collider, bool)>(); Physics.ForgetColliders(); Engine.AddSystem(-100, Step); }
 
         static void Step()
         {
             float dt = Time.deltaTime;
             if (dt > 0f) Gravity(dt);
-            var entries = Engine.Live<Collider>().Where(c => c.enabled && Object.IsAlive(c))
+            var entries = Physics.Colliders()
                 .Select(c => new Entry { c = c, b = c.bounds, rb = c.attachedRigidbody }).OrderBy(e => e.b.min.x).ToList();
             var now = new Dictionary<(int, int), (Collider a, Collider b, bool trigger)>();
             for (int i = 0; i < entries.Count; i++)
@@ -490,7 +507,7 @@ namespace UnityEngine
         {
             var bodies = Engine.Live<Rigidbody>().Where(r => !r.isKinematic && Object.IsAlive(r)).ToList();
             if (bodies.Count == 0) return;
-            var solids = Engine.Live<Collider>().Where(c => c.enabled && !c.isTrigger && Object.IsAlive(c)).ToList();
+            var solids = Physics.Colliders().Where(c => !c.isTrigger).ToList();
             foreach (var rb in bodies)
             {
                 if (rb.useGravity) rb.velocity += Physics.gravity * dt;
