@@ -199,8 +199,9 @@ namespace UnityEngine.StandIn
         internal static void Send(GameObject go, string message, params object[] args)
         {
             if (!Object.IsAlive(go)) return;
+            bool physics = message.StartsWith("OnTrigger") || message.StartsWith("OnCollision"); // sent to disabled scripts too, as Unity does
             foreach (var m in go.components.OfType<MonoBehaviour>().ToList())
-                if (!m.IsDestroyed && m.enabled) Call(m, message, args);
+                if (!m.IsDestroyed && (m.enabled || physics)) Call(m, message, args);
         }
 
         // ---- coroutines ----
