@@ -15,12 +15,15 @@ public static partial class Scenes
     public static void LeftByFirstScene()
     {
         UnityEngine.Object.Instantiate(Resources.Load("DBManager"));
+        Obj("SocialWrapper").AddComponent<SocialWrapper>();
     }
 
     public static void RegisterAll()
     {
         Engine.RegisterScene(First, Starter);
         Engine.RegisterScene("EG_Test", KnowledgeTest);
+        Engine.RegisterScene("EG_Menu_Mobile", MainMenu);
+        Engine.RegisterScene("EG_Debriefing_Mobile", Debriefing);
         Engine.RegisterPrefab("DBManager", DBManagerPrefab);
     }
 
@@ -28,6 +31,7 @@ public static partial class Scenes
     static void Starter()
     {
         var starter = Obj("Starter").AddComponent<EvacGameStarterMobile>();
+        Obj("SocialWrapper").AddComponent<SocialWrapper>();
         var gui = Ui("StarterGUI", Canvas());
         Label(gui, "TermsText", "By playing you accept the terms of use.");
         Button(gui, "AcceptButton", starter.AcceptTerms);
