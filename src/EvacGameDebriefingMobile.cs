@@ -186,6 +186,11 @@ public class EvacGameDebriefingMobile : MonoBehaviour
 		{
 			PlayerPrefs.SetInt("RatingShown", 1);
 			PlayerPrefs.Save();
+			if (!achievementUnlocked)
+			{
+				EvacGameLogger.loggerInstance.UnlockAchievementAndSendTimeScore();
+				achievementUnlocked = true;
+			}
 			StartCoroutine(FadeOutAndLoadMenu());
 		}
 		else if (scoreDebriefing.activeSelf)
