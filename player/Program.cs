@@ -50,7 +50,7 @@ public static class Program
         {
             case "wait": Engine.Run(F(arg)); return !Engine.QuitRequested;
             case "click": UiInput.Click(arg); break;
-            case "tap": { UiInput.Tap(arg); var go = GameObject.Find(arg); if (go) PlayerInput.Touch(go.transform.position, go.transform.position, 0); break; }
+            case "tap": { UiInput.Tap(arg); var go = GameObject.Find(arg); if (go && go.activeInHierarchy) PlayerInput.Touch(go.transform.position, go.transform.position, 0); break; }
             case "slider": { int i = arg.LastIndexOf(' '); UiInput.SetSlider(arg.Substring(0, i), F(arg.Substring(i + 1))); break; }
             case "gui": UiInput.Gui(arg); break;
             case "key":
@@ -58,7 +58,7 @@ public static class Program
                 else Engine.Out("[player] no key " + arg);
                 break;
             case "axis":
-                { int i = arg.LastIndexOf(' '); CrossPlatformInputManager.SetAxis(arg.Substring(0, i), F(arg.Substring(i + 1))); break; }
+                { int i = arg.LastIndexOf(' '); CrossPlatformInputManager.SetAxis(arg.Substring(0, i), F(arg.Substring(i + 1))); PlayerInput.SetAxis(arg.Substring(0, i), F(arg.Substring(i + 1))); break; }
             case "mouse": PlayerInput.Mouse(int.Parse(nums[0]), nums[1] == "down"); break;
             case "touch": PlayerInput.Touch(V(nums, 0), V(nums, 0), 0); break;
             case "swipe": PlayerInput.Touch(V(nums, 0), V(nums, 2), nums.Length > 4 ? Mathf.Max(1, Mathf.RoundToInt(F(nums[4]) / Engine.FrameTime) - 1) : 3); break;

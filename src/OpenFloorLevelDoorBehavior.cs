@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Opens a floor-level door: triggers "OpenFloorLevelDoor", the right hand reaching for the door's
 /// handTarget meanwhile, and once the animator has passed through that state pulls the handle
-/// (Door.StartOpeningFloorLevel). It completes when the door is open, and asks the door's slide to
-/// deploy; a door that cannot be opened stays shut, and the behaviour completes after the attempt.
+/// (Door.StartOpeningFloorLevel), asking the door's slide to deploy. It completes when the door is
+/// open; a door that cannot be opened stays shut, and the behaviour completes after the attempt.
 /// </summary>
 public class OpenFloorLevelDoorBehavior : ElevaidBehavior {
 	private Door door;
@@ -41,11 +41,12 @@ public class OpenFloorLevelDoorBehavior : ElevaidBehavior {
 			pulled = true;
 			if (door.openable) {
 				door.StartOpeningFloorLevel();
+				// An armed door deploys its slide as it opens, even if the crew member is called away meanwhile.
+				if (door.GetComponent<Slide>()) {
+					door.GetComponent<Slide>().deployingRequested = true;
+				}
 			}
 		} else if (door.open || !door.opening) {
-			if (door.open && door.GetComponent<Slide>()) {
-				door.GetComponent<Slide>().deployingRequested = true;
-			}
 			if (myPerson is UserPassenger && myUserControls.enabled) {
 				myUserControls.EnableInteraction();
 			}

@@ -46,8 +46,10 @@ public class OpenOverwingDoorBehavior : ElevaidBehavior {
 		}
 		door.opening = false;
 		door.open = true;
-		if (door.GetComponent<Slide>()) {
-			door.GetComponent<Slide>().deployingRequested = true;
+		// An overwing exit's slide is the wing's, named as BooleanCondition maps it ("LeftOverwing1" -> "LeftOverwingSlide").
+		GameObject slideObject = door.GetComponent<Slide>() || !door.name.Contains("Overwing") ? door.gameObject : GameObject.Find(door.name.Substring(0, door.name.Length - 1) + "Slide");
+		if (slideObject && slideObject.GetComponent<Slide>()) {
+			slideObject.GetComponent<Slide>().deployingRequested = true;
 		}
 		if (myPerson is UserPassenger && myUserControls.enabled) {
 			myUserControls.EnableInteraction();

@@ -6,7 +6,7 @@ using Xunit;
 public class GameServicesTests
 {
     const string Button = "GUI/Main/Base/GameServiceButton/";
-    static (bool, bool) Shown() => (GameObject.Find(Button + "Active") != null, GameObject.Find(Button + "Deactive") != null);
+    static (bool, bool) Shown() => (GameRun.Active(Button + "Active"), GameRun.Active(Button + "Deactive"));
 
     [Fact]
     public void SignInAtStartIsStoredRefusalIsNotRetriedAtStartAndTheButtonSignsInAndShowsReports()

@@ -54,14 +54,14 @@ public class KnowledgeTestTests
     {
         using var run = new GameRun("EG_Test");
         run.Do("click Canvas/TestGUI/RequestFirst/Base/Start", "click Canvas/TestGUI/Question_1/Base/Next");
-        Assert.NotNull(GameObject.Find("TestGUI/BlockNext"));
+        Assert.True(GameRun.Active("TestGUI/BlockNext"));
         Assert.True(GameObject.Find("TestGUI/Question_1").GetComponent<MobileMenu>().IsOpen);
         Assert.False(GameObject.Find("TestGUI/Question_2").GetComponent<MobileMenu>().IsOpen);
 
         run.Do("key Escape");
-        Assert.NotNull(GameObject.Find("TestGUI/Request_Exit"));
+        Assert.True(GameRun.Active("TestGUI/Request_Exit"));
         run.Do("click Canvas/TestGUI/Request_Exit/Resume");
-        Assert.Null(GameObject.Find("TestGUI/Request_Exit"));
+        Assert.False(GameRun.Active("TestGUI/Request_Exit"));
         Assert.Equal("EG_Test", run.Scene);
     }
 }

@@ -42,15 +42,15 @@ public class MenuTests
 
         run.Do("click GUI/Main/Base/Play", "swipe 300 200 200 200", "wait 1");
         Assert.Equal(-340f, CarouselX);
-        Assert.Null(GameObject.Find("Scene/Aircraft"));
+        Assert.False(GameRun.Active("Scene/Aircraft"));
         run.Do("tap GUI/Levels/LevelPanel/Level_02/Base", "wait 1");
         Assert.True(Open("Loading"));
         Assert.Equal("AIRBUS A320", GameObject.Find("GUI/Loading/PlaneText").GetComponent<Text>().text);
-        Assert.NotNull(GameObject.Find("GUI/Loading/Base/Here2"));
-        Assert.Null(GameObject.Find("GUI/Loading/Base/Here1") ?? GameObject.Find("GUI/Loading/Base/MapImage777"));
+        Assert.True(GameRun.Active("GUI/Loading/Base/Here2"));
+        Assert.False(GameRun.Active("GUI/Loading/Base/Here1") || GameRun.Active("GUI/Loading/Base/MapImage777"));
         run.Do("key Escape");
         Assert.False(Engine.QuitRequested);
-        run.Until(() => GameObject.Find("GUI/Loading/TouchToStartButton") != null);
+        run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
         run.Do("click GUI/Loading/TouchToStartButton", "wait 1");
         Assert.True(run.Printed("[scene] EG02_UnplannedDitching_A320 is not built"));
         run.Start("EG_Menu_Mobile");
@@ -93,7 +93,7 @@ public class MenuTests
             run.Do("wait 1");
             Assert.True(Open("Levels"));
             Assert.Equal((shown * -340f, "Radio_Active"), (CarouselX, Sprite("Levels/PointsPanel/Point" + shown)));
-            Assert.Null(GameObject.Find("Logger") ?? GameObject.Find("Scene/Aircraft"));
+            Assert.False(GameRun.Active("Logger") || GameRun.Active("Scene/Aircraft"));
         }
     }
 }

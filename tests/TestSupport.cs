@@ -33,6 +33,8 @@ public sealed class GameRun : IDisposable
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!condition() && clock.Elapsed.TotalSeconds < 10) Engine.Step();
     }
+    // The object at that path is there and shown.
+    public static bool Active(string path) { var go = GameObject.Find(path); return go != null && go.activeInHierarchy; }
     public bool Printed(string part) { lock (Output) return Output.Any(l => l.Contains(part)); }
     public string Scene => Engine.ActiveScene;
     public string LogFile => Path.Combine(DataDir, "logData.db");

@@ -24,7 +24,9 @@ public static partial class Scenes
         Engine.RegisterScene("EG_Test", KnowledgeTest);
         Engine.RegisterScene("EG_Menu_Mobile", MainMenu);
         Engine.RegisterScene("EG_Debriefing_Mobile", Debriefing);
+        Engine.RegisterScene("EG01_Overrun_777", OverrunLevel);
         Engine.RegisterPrefab("DBManager", DBManagerPrefab);
+        RegisterDesktop();
     }
 
     // ---- the first scene: terms and device profile ----

@@ -535,12 +535,12 @@ namespace UnityEngine
         // moves along that local-space velocity instead of v. During a transition the two states' motions are blended
         // by its progress. Per update of dt seconds:
         //   rootRotation = rotation * Euler(0, w*dt, 0);
-        //   rootPosition = position + horizontal forward * v*dt   (or + rotation * rootVelocity * dt).
+        //   rootPosition = position + forward * v*dt   (or + rotation * rootVelocity * dt); a pitched person walks along its pitch, as in Unity.
         void RootMotion(AnimatorController c, float dt)
         {
             var r = runs[0];
             var tf = transform;
-            Vector3 fwd = tf.forward; fwd.y = 0f;
+            Vector3 fwd = tf.forward;
             fwd = fwd.sqrMagnitude > 1e-8f ? fwd.normalized : Vector3.zero;
             Vector3 vel = Vector3.zero;
             float w = 0f;

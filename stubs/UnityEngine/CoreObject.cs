@@ -188,13 +188,14 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(name)) return null;
             string[] parts = name.Trim('/').Split('/');
             bool rooted = name.StartsWith("/");
+            // A path is looked up as Transform.Find does below its first object: only that one must be active.
             foreach (var go in Engine.SceneObjects())
             {
-                if (go.name != parts[parts.Length - 1] || !go.activeInHierarchy) continue;
+                if (go.name != parts[parts.Length - 1]) continue;
                 Transform t = go.tf;
                 int i = parts.Length - 2;
                 for (; i >= 0; i--) { t = t.parent; if (t == null || t.name != parts[i]) break; }
-                if (i < 0 && (!rooted || t.parent == null)) return go;
+                if (i < 0 && (!rooted || t.parent == null) && t.gameObject.activeInHierarchy) return go;
             }
             return null;
         }

@@ -201,7 +201,7 @@ namespace UnityEngine.StandIn
             if (!Object.IsAlive(go)) return;
             bool physics = message.StartsWith("OnTrigger") || message.StartsWith("OnCollision"); // sent to disabled scripts too, as Unity does
             foreach (var m in go.components.OfType<MonoBehaviour>().ToList())
-                if (!m.IsDestroyed && (m.enabled || physics)) Call(m, message, args);
+                if (!m.IsDestroyed && (m.enabled || physics) && (m.started || !message.StartsWith("OnAnimator"))) Call(m, message, args);  // the animator's callbacks only after Start, as Update
         }
 
         // ---- coroutines ----

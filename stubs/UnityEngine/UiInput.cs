@@ -112,6 +112,8 @@ namespace UnityEngine.StandIn
         static GameObject Find(string what, string path)
         {
             GameObject go = string.IsNullOrEmpty(path) ? null : GameObject.Find(path);
+            if (go && !go.activeInHierarchy)
+                go = null;
             if (!go)
                 Fail(what, "no active object \"" + path + "\"");
             return go;

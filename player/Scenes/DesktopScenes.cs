@@ -1,0 +1,98 @@
+// The older desktop flow: the scenario picker (DesktopStart, LevelSelectionMenu's IMGUI) and the aircraft scene that the
+// desktop scenario names (A320_0: the A320 cabin, SimulationManager with its inspector values, UserStartMenu, the cameras).
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static partial class Scenes
+{
+    static void RegisterDesktop()
+    {
+        Engine.RegisterScene("DesktopStart", DesktopStart);
+        Engine.RegisterScene("A320_0", () => DesktopAircraft("A320", "A320_RunwayExcursion"));
+    }
+
+    // The IMGUI skin: LevelSelectionMenu draws its grids with customStyles[3] and its Start button with [1], the overview
+    // camera's button takes [0].
+    static GUISkin DesktopSkin()
+    {
+        var skin = new GUISkin { name = "DesktopSkin" };
+        skin.customStyles = new[] { "OverviewButton", "StartButton", "Title", "Grid" }.Select(n => new GUIStyle { name = n }).ToArray();
+        return skin;
+    }
+
+    static void DesktopStart()
+    {
+        var camera = Obj("MenuCamera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        Obj("LevelSelectionMenu").AddComponent<LevelSelectionMenu>().guiSkin = DesktopSkin();
+    }
+
+    // Started from the picker, SimulationManager takes its choices; started alone (--scene), it plays scenario in Auto mode.
+    static void DesktopAircraft(string model, string scenario)
+    {
+        var skin = DesktopSkin();
+        // First in the scene, so that its Start (which seats the user) runs before UserStartMenu's.
+        var sim = Obj("SimulationManager").AddComponent<SimulationManager>();
+        var cabin = BuildCabin(model);
+        sim.scenarioName = scenario;
+        sim.guiSkin = skin;
+        sim.passengerModels = cabin.passengerModels;
+        sim.passengerModelExpectedFrequencies = cabin.passengerFrequencies;
+        sim.crewModels = cabin.crewModels;
+        sim.noAnimDistance = 20f;
+        sim.oxygenMaskList = cabin.masks;
+        sim.userCamera = cabin.userCamera.GetComponent<Camera>();
+
+        // The auto camera over the cabin (which the scenario shakes), the overview camera and its places, and the pair of
+        // monitoring cameras that DoubleCameraManager lays out and moves with the Horizontal and Vertical axes.
+        var auto = At("ApplicationCamera", null, cabin.Floor(0f, 4f) + Vector3.up * 3f, 180f);
+        auto.tag = "MainCamera";
+        sim.applicationCameraForCamLib = auto.gameObject.AddComponent<Camera>();
+        var overview = Obj("OverviewCamera");
+        sim.overviewCamera = overview.AddComponent<Camera>();
+        sim.overviewCamera.enabled = false;
+        var controller = overview.AddComponent<OverviewCameraController>();
+        controller.myGuiSkin = skin;
+        controller.applicationCameraForCamLibTransform = auto;
+        float wing = cabin.rowZ.Values.Average();
+        controller.overWingsCameraPlaceholder = At("OverWingsCameraPlaceholder", cabin.plane, new Vector3(-6f, CabinFloor + 4f, wing), 90f);
+        controller.wingsToFrontCameraPlaceholder = At("WingsToFrontCameraPlaceholder", cabin.plane, new Vector3(-8f, CabinFloor + 1f, wing), 20f);
+        controller.wingsToBackCameraPlaceholder = At("WingsToBackCameraPlaceholder", cabin.plane, new Vector3(-8f, CabinFloor + 1f, wing), 160f);
+        At("FrontDoorCamera", null, cabin.Floor(0f, cabin.front - 1f) + Vector3.up * 1.7f, 180f).gameObject.AddComponent<Camera>();
+        At("TopCamera", null, cabin.Floor(0f, wing) + Vector3.up * 20f, 0f).gameObject.AddComponent<Camera>();
+        Obj("DoubleCameraManager").AddComponent<DoubleCameraManager>();
+
+        Obj("UserStartMenu").AddComponent<UserStartMenu>().guiSkin = skin;
+        Obj("UserBehaviourMenu").AddComponent<UserBehaviourMenu>();
+        // What UserControls finds on Awake and switches while the user acts; the desktop has no mobile controls to show.
+        var gui = Ui("PausePanel", Canvas());
+        Ui("PauseButton", gui);
+        Ui("MoveStick", gui.parent);
+        Ui("MoveStickArea", gui.parent);
+    }
+}
+
+// The desktop user's behaviour buttons. UserControls still holds the sprites of its behaviour buttons but no longer the GUI
+// that drew them; in an active camera mode this offers, as IMGUI buttons labelled "Name" or "Name Target" (e.g. "StandUp",
+// "SideStep Left"), the behaviours UserPassenger lists for the user, and runs the one pressed.
+public class UserBehaviourMenu : MonoBehaviour
+{
+    UserPassenger user;
+
+    void OnGUI()
+    {
+        if (!user) user = FindObjectOfType<UserPassenger>();
+        if (!user || user.passiveMode || !user.GetComponent<UserControls>().enabled) return;
+        for (int i = 0; i < user.avaiableBehaviors.Count; i++)
+        {
+            var b = user.avaiableBehaviors[i];
+            if (GUI.Button(new Rect(10, 10 + 45 * i, 220, 40), b.Name + (string.IsNullOrEmpty(b.Target) ? "" : " " + b.Target)))
+            {
+                user.SetUserSelectedBehavior(b);
+                return;
+            }
+        }
+    }
+}
