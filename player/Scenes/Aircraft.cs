@@ -88,7 +88,7 @@ public static partial class Scenes
         floor.size = new Vector3(2 * cabin.halfWidth, 0.1f, cabin.front - cabin.back + 3f);
         Place(Obj("AircraftFront", plane), new Vector3(0f, CabinFloor, cabin.front + 10f), 0f);
 
-        BuildSeats(cabin, sets.Select(x => x.set).Distinct().ToList(), options);
+        BuildSeats(cabin, options);
         BuildAisles(cabin, exits);
         var exitsRoot = Obj("Exits", plane).transform;
         foreach (var pair in cabin.doorZ)
@@ -131,7 +131,7 @@ public static partial class Scenes
     }
 
     // Seats named column (or placeholder prefix) plus two-digit row, 0.5 m wide, blocks beside the aisles; the passengers sit on them.
-    static void BuildSeats(Cabin cabin, List<SeatRowSetType> sets, CabinOptions options)
+    static void BuildSeats(Cabin cabin, CabinOptions options)
     {
         var seats = cabin.seats = Obj("Seats", cabin.plane).transform;
         var bins = Obj("OverheadBins", cabin.plane).transform;
@@ -153,9 +153,10 @@ public static partial class Scenes
                         Place(seat, cabin.Floor(x, cabin.rowZ[row]), 0f);
                         seat.AddComponent<LODGroup>();
                         if (options.oxygenMasks) cabin.masks.Add(Mask(seat.transform));
-                        // A bin above each aisle seat (TakeLuggage looks up from it), named as the levels find them.
+                        // A bin above each aisle seat, where TakeLuggage looks up from it; named after the seat, so that the
+                        // bins a level names itself (and its one "LuggageOnShelf") stay unique.
                         if (b != 1 && i == (b == 0 ? n - 1 : 0) || b == 1 && (i == 0 || i == n - 1))
-                            Bin(bins, cabin.model == "A320" ? "OverheadBinDoor_" + (b == 0 ? row : row + 27) : "OverHeadBin_" + (b == 0 ? "L" : b == 2 ? "R" : i == 0 ? "LC" : "RC") + " " + row, cabin.Floor(x, cabin.rowZ[row]));
+                            Bin(bins, "OverheadBin_" + seat.name, cabin.Floor(x, cabin.rowZ[row]));
                     }
         }
     }
@@ -165,7 +166,7 @@ public static partial class Scenes
         var bin = At(name, bins, seat + Vector3.up * 1.9f, 0f);
         var box = bin.gameObject.AddComponent<BoxCollider>();
         box.isTrigger = true; box.size = new Vector3(0.5f, 0.3f, 0.6f);
-        Obj("LuggageOnShelf", bin).AddComponent<MeshRenderer>();
+        Obj("Bag", bin).AddComponent<MeshRenderer>();
     }
 
     static OxygenMask Mask(Transform seat)
@@ -200,7 +201,7 @@ public static partial class Scenes
                 for (int a = 0; a < cabin.aisles.Length; a++)
                 {
                     string name = "From" + doors[i].Key + "To" + doors[i + 1].Key + (a == 0 ? "L" : "R");
-                    AisleVolume(root, name, a == 0 ? global::Aisle.AislePosition.Left : global::Aisle.AislePosition.Right, cabin.aisles[a], 2 * AisleHalf, from, to);
+                    AisleVolume(root, name, a == 0 ? Aisle.AislePosition.Left : Aisle.AislePosition.Right, cabin.aisles[a], 2 * AisleHalf, from, to);
                 }
         }
     }

@@ -55,7 +55,7 @@ public static partial class Scenes
         foreach (var side in new[] { "Left", "Right" })
         {
             float sign = side == "Left" ? -1f : 1f;
-            c.State("OnSeatBlock.SideStep" + side, 1f).Moves(new Vector3(sign * 0.5f, 0f, 0f));
+            c.State("OnSeatBlock.SideStep" + side, 1f).Moves(new Vector3(sign * 0.5f, 0f, 0f)).Root(null, 0f);
             c.Transition(block, "OnSeatBlock.SideStep" + side).WhenTrigger("SideStep" + side).WhenBool("OnSeatBlock", true);
             c.Transition("OnSeatBlock.SideStep" + side, block).AtEnd();
             foreach (var facing in new[] { "FrontFacing", "BackFacing" })
@@ -72,7 +72,7 @@ public static partial class Scenes
             }
             Clip(c, block, "OnSeatBlock.OpenOverwingDoor" + side, 2.5f, "OpenOverwingDoor" + side);
             // Through the exit: 1.25 m out, onto the wing.
-            c.State("OnSeatBlock.OverwingExit" + side, 2.5f).Moves(new Vector3(sign * 0.5f, 0f, 0f));
+            c.State("OnSeatBlock.OverwingExit" + side, 2.5f).Moves(new Vector3(sign * 0.5f, 0f, 0f)).Root(null, 0f);
             c.Transition(block, "OnSeatBlock.OverwingExit" + side).WhenTrigger("OverwingExit" + side);
             c.Transition("OnSeatBlock.OverwingExit" + side, idle).AtEnd();
         }

@@ -65,34 +65,10 @@ public static partial class Scenes
         Obj("DoubleCameraManager").AddComponent<DoubleCameraManager>();
 
         Obj("UserStartMenu").AddComponent<UserStartMenu>().guiSkin = skin;
-        Obj("UserBehaviourMenu").AddComponent<UserBehaviourMenu>();
         // What UserControls finds on Awake and switches while the user acts; the desktop has no mobile controls to show.
         var gui = Ui("PausePanel", Canvas());
         Ui("PauseButton", gui);
         Ui("MoveStick", gui.parent);
         Ui("MoveStickArea", gui.parent);
-    }
-}
-
-// The desktop user's behaviour buttons. UserControls still holds the sprites of its behaviour buttons but no longer the GUI
-// that drew them; in an active camera mode this offers, as IMGUI buttons labelled "Name" or "Name Target" (e.g. "StandUp",
-// "SideStep Left"), the behaviours UserPassenger lists for the user, and runs the one pressed.
-public class UserBehaviourMenu : MonoBehaviour
-{
-    UserPassenger user;
-
-    void OnGUI()
-    {
-        if (!user) user = FindObjectOfType<UserPassenger>();
-        if (!user || user.passiveMode || !user.GetComponent<UserControls>().enabled) return;
-        for (int i = 0; i < user.avaiableBehaviors.Count; i++)
-        {
-            var b = user.avaiableBehaviors[i];
-            if (GUI.Button(new Rect(10, 10 + 45 * i, 220, 40), b.Name + (string.IsNullOrEmpty(b.Target) ? "" : " " + b.Target)))
-            {
-                user.SetUserSelectedBehavior(b);
-                return;
-            }
-        }
     }
 }
