@@ -1,0 +1,143 @@
+// Level 3, the ground collision (EG03_AFatalEncounter), played from the menu's level 3 with the player's input: the stick
+// axes and the behaviour buttons. A clean run: the belt during the taxi, out of the seat after the impact, back along the
+// left aisle past door 3 to the luggager, warned to drop his bag, on to door 4, down its slide and away to the safe area.
+// A run with the mistakes: no belt at the crash, standing in the smoke, opening door 3L onto the debris.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using Fatal = EvacGameErrorManager.FatalErrorCause;
+
+public class Level3Tests
+{
+    const string Button = "click Canvas/BehaviorPanel/PanelWithBehaviorButtons/BehaviorButton";   // 2 stand, 3 belt, 6 warn, 7 open door or jump
+    static UserPassenger User => Scenes.Find<UserPassenger>();
+    static EvacGameLogger Logger => EvacGameLogger.loggerInstance;
+    static Fatal[] Fatals => Logger.eventList.OfType<EvacGameFatalErrorLogEvent>().Select(e => e.errorCause).ToArray();
+
+    static double Clock()
+    {
+        var sim = SimulationManager.simulationManagerInstance;
+        DateTime Field(string name) => (DateTime)typeof(SimulationManager).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sim);
+        return (Field("currentTime") - Field("initialTime")).TotalSeconds;
+    }
+    static void Play(Func<bool> until, float seconds = 150f)
+    {
+        for (int i = 0; i < seconds / Engine.FrameTime && !until(); i++) Engine.Step();
+    }
+    static void Walk(GameRun run, Func<bool> until, float seconds = 20f) { run.Do("axis Vertical 1"); Play(until, seconds); run.Do("axis Vertical 0"); }
+    static bool Offered(string behaviour) => User.avaiableBehaviors.Any(b => b.Name == behaviour);
+    static bool Crashed(string path) => GameObject.Find(path).GetComponent<Animator>().GetBool("Crashed");
+
+    // Turns the user on the spot to that heading, finely at the end, so that the walk keeps to the aisle.
+    static void Turn(GameRun run, float yaw)
+    {
+        float Off() => Mathf.DeltaAngle(User.transform.eulerAngles.y, yaw);
+        run.Do("axis HorizontalR " + Mathf.Sign(Off()));
+        Play(() => Mathf.Abs(Off()) < 8f, 5);
+        run.Do("axis HorizontalR " + 0.1f * Mathf.Sign(Off()));
+        Play(() => Mathf.Abs(Off()) < 0.5f, 5);
+        run.Do("axis HorizontalR 0");
+    }
+
+    // From the menu's level 3 (level 2 done) to the level.
+    static GameRun Start()
+    {
+        var run = new GameRun("EG_Menu_Mobile");
+        PlayerPrefs.SetString("LV2BestScoreWings", "Bronze");
+        run.Do("wait 1", "click GUI/QualityWarning/Base/Continue", "click GUI/Main/Base/Play", "tap GUI/Levels/LevelPanel/Level_03/Base", "wait 1");
+        run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
+        run.Do("click GUI/Loading/TouchToStartButton", "wait 1");
+        Assert.Equal("EG03_AFatalEncounter", run.Scene);
+        return run;
+    }
+
+    // After the impact window (57-61 s): release the belt, stand and step out to the left aisle, which moves the clock on to 74 s.
+    static void LeaveSeat(GameRun run)
+    {
+        Play(() => Clock() > 61.5);
+        run.Do(Button + "3");
+        Play(() => !User.hasSeatBeltFastened);
+        run.Do("wait 0.2", Button + "2");
+        Play(() => !User.isSeated);
+        run.Do("axis Horizontal 1");
+        Play(() => User.currentAisles.Count > 0 && User.currentLeafBehavior.Name == "Idle");
+        run.Do("axis Horizontal 0");
+        Assert.True(Clock() >= 74);
+    }
+
+    // The tip after a fatal mistake, until the level goes on (the clock runs again).
+    static void Tip(string tip)
+    {
+        var text = GameObject.Find("Canvas/MessageTextPanel/GameOverText").GetComponent<Text>();
+        Play(() => text.text == tip && text.color.a > 0f, 15);
+        Assert.Equal(tip, text.text);
+        Play(() => SimulationManager.simulationManagerInstance.simulationClockSpeed > 0f, 15);
+    }
+
+    [Fact]
+    public void AGoldRunWarnsTheLuggagerAndLeavesByDoor4TheMistakesAreCaughtAndRewound()
+    {
+        using (var run = Start())
+        {
+            Play(() => Clock() > 15);
+            run.Do(Button + "3");
+            LeaveSeat(run);
+            Turn(run, 180f);
+            // Behind door 3 the luggage trap moves the clock on to 105 s; the luggager ahead holds his bag until warned.
+            Walk(run, () => Offered("WarnLuggager"));
+            Assert.InRange(Clock(), 105, 107);
+            var luggager = GameObject.Find("LuggagerL").GetComponent<Passenger>();
+            Assert.True(luggager.hasLuggage);
+            run.Do(Button + "6");
+            Play(() => !luggager.hasLuggage, 5);
+            Walk(run, () => User.transform.position.z < GameObject.Find("4L").transform.position.z);
+            Assert.True(Clock() >= 140);
+            Turn(run, 270f);
+            Walk(run, () => Offered("JumpAndSlide"), 3);
+            run.Do(Button + "7");
+            Play(() => User.chosenExit == "4L" && User.currentLeafBehavior.Name == "Idle", 10);
+            Walk(run, () => run.Scene == "EG_Debriefing_Mobile");
+            Assert.Equal(("EG_Debriefing_Mobile", "Gold", true, "Gold"), (run.Scene, Logger.currentBadge, Logger.isCompleted, PlayerPrefs.GetString("LV3BestScoreWings")));
+            string session = StarterTests.Records(run).Last(r => r.Contains("\"type\":\"EGSession\""));
+            foreach (var part in new[] { "GroundCollision", "\"Errors\":[]", "FastenSeatBelt", "WarnLuggager\",\"BehaviorTarget\":\"LuggagerL", "JumpAndSlide\",\"BehaviorTarget\":\"4L" })
+                Assert.Contains(part, session);
+        }
+
+        using (var run = Start())
+        {
+            // No belt at the crash (57 s): the bump, back to 21 s before both crashes, which play again.
+            Play(() => Fatals.Length > 0);
+            Assert.Equal((Fatal.NoSeatBeltTaxi, true, true), (Fatals[0], Crashed("A320_Extern"), Crashed("PlaneAndPlaceholders/B777Prefab/B777/Sez_A")));
+            Assert.InRange(Clock(), 57, 57.2);
+            Play(() => User.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("EGOBump"), 3);
+            Tip("During the taxi phase,\nkeep your seat belts fastened");
+            Assert.Equal((21, false, false, true), (Math.Round(Clock()), Crashed("A320_Extern"), Crashed("PlaneAndPlaceholders/B777Prefab/B777/Sez_A"), GameRun.Active("PlaneAndPlaceholders/B777Prefab/B777/Sez_A_Intact")));
+            Play(() => Clock() > 25);
+            run.Do(Button + "3");
+            // Standing still in the aisle where the smoke reaches row 20: after 7 s the user chokes, and goes on from there.
+            LeaveSeat(run);
+            Play(() => Fatals.Length > 1, 10);
+            double smoked = Clock();
+            Assert.Equal(Fatal.InsideSmoke, Fatals[1]);
+            Play(() => User.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("EGOSmoke"), 3);
+            Tip("Bend over and protect\nnose and mouth from smoke");
+            Assert.InRange(Clock(), smoked, smoked + 0.1);
+            // Back to door 3 and opening 3L: the debris falls, the door shuts and the user gets up inside.
+            Turn(run, 180f);
+            Walk(run, () => User.transform.position.z < GameObject.Find("3L").transform.position.z);
+            Turn(run, 270f);
+            Walk(run, () => Offered("OpenFloorLevelDoor"), 3);
+            run.Do(Button + "7");
+            Play(() => Fatals.Length > 2, 5);
+            Assert.Equal(Fatal.DebrisDoor, Fatals[2]);
+            var scrap = GameObject.Find("Scrap").GetComponent<Animator>();
+            Play(() => scrap.GetBool("Scrap"), 3);
+            Tip("When there is debris behind a door,\ndo not open it");
+            Assert.Equal((false, false), (scrap.GetBool("Scrap"), GameObject.Find("3L").GetComponent<Door>().open));
+            Assert.True(Vector3.Distance(User.transform.position, GameObject.Find("3L/InsideRespawnPlace").transform.position) < 0.1f);
+        }
+    }
+}
