@@ -24,6 +24,7 @@ public static partial class Scenes
         Engine.RegisterScene("EG_Test", KnowledgeTest);
         Engine.RegisterScene("EG_Menu_Mobile", MainMenu);
         Engine.RegisterScene("EG_Debriefing_Mobile", Debriefing);
+        Engine.RegisterScene("EG00_Tutorial_A320", TutorialLevel);
         Engine.RegisterScene("EG01_Overrun_777", OverrunLevel);
         Engine.RegisterPrefab("DBManager", DBManagerPrefab);
         RegisterDesktop();
