@@ -43,9 +43,11 @@ public sealed class GameRun : IDisposable
     static void Settle()
     {
         var semaphore = (System.Threading.Semaphore)typeof(DBManager).GetField("semaphore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-        for (int i = 0; i < 300 && semaphore != null; i++)
+        for (int i = 0, quiet = 0; i < 600 && semaphore != null && quiet < 10; i++)
         {
-            if (DoOnMainThread.ExecuteOnMainThread.Count == 0 && semaphore.WaitOne(0)) { semaphore.Release(); return; }
+            bool free = DoOnMainThread.ExecuteOnMainThread.Count == 0 && semaphore.WaitOne(0);
+            if (free) semaphore.Release();
+            quiet = free ? quiet + 1 : 0;
             Engine.Step();
         }
     }
