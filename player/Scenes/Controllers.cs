@@ -77,6 +77,8 @@ public static partial class Scenes
             c.Transition("OnSeatBlock.OverwingExit" + side, idle).AtEnd();
         }
         Clip(c, block, "OnSeatBlock.PushOnSeatBlock", 1.5f, "PushLeft").Transition(block, "OnSeatBlock.PushOnSeatBlock").WhenTrigger("PushRight");
+        // Put off the seat block without a step (after the fire at an overwing exit, onto the aisle): standing there.
+        c.Transition(block, idle).WhenBool("OnSeatBlock", false);
 
         // Standing on the aisle or outside: idle turns on the spot by Direction (degrees/s), walks move by Speed (m/s).
         c.State(idle, 3f, true).Root(0f, null);
