@@ -27,6 +27,7 @@ public static partial class Scenes
         Engine.RegisterScene("EG00_Tutorial_A320", TutorialLevel);
         Engine.RegisterScene("EG01_Overrun_777", OverrunLevel);
         Engine.RegisterScene("EG03_AFatalEncounter", FatalEncounterLevel);
+        Engine.RegisterScene("EG04_Survivor", SurvivorLevel);
         Engine.RegisterPrefab("DBManager", DBManagerPrefab);
         RegisterDesktop();
     }
