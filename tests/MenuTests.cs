@@ -52,7 +52,7 @@ public class MenuTests
         Assert.False(Engine.QuitRequested);
         run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
         run.Do("click GUI/Loading/TouchToStartButton", "wait 1");
-        Assert.True(run.Printed("[scene] EG02_UnplannedDitching_A320 is not built"));
+        Assert.Equal("EG02_UnplannedDitching_A320", run.Scene);
         run.Start("EG_Menu_Mobile");
         run.Do("key Escape");
         Assert.True(Engine.QuitRequested);

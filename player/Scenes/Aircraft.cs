@@ -264,11 +264,11 @@ public static partial class Scenes
         if (rafts)
         {
             var seats = Obj("Seats", slide.transform).transform;
-            for (int row = 1; row <= 2; row++)
+            for (int row = 1; row <= 3; row++)   // rows 1.2 m apart from the door out, so the far one is more than 2 m from the first
                 for (int col = 0; col < 3; col++)
                 {
                     var seat = Obj(row.ToString("00") + (char)('A' + col), seats);
-                    seat.transform.localPosition = new Vector3(-0.5f + 0.5f * col, 0f, 1f + row);
+                    seat.transform.localPosition = new Vector3(-0.5f + 0.5f * col, 0f, 1.2f * row);
                     var seatBox = seat.AddComponent<BoxCollider>();
                     seatBox.isTrigger = true; seatBox.center = new Vector3(0f, 0.5f, 0f); seatBox.size = new Vector3(0.45f, 1f, 0.45f);
                 }

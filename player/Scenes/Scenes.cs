@@ -25,6 +25,7 @@ public static partial class Scenes
         Engine.RegisterScene("EG_Menu_Mobile", MainMenu);
         Engine.RegisterScene("EG_Debriefing_Mobile", Debriefing);
         Engine.RegisterScene("EG01_Overrun_777", OverrunLevel);
+        Engine.RegisterScene("EG02_UnplannedDitching_A320", DitchingLevel);
         Engine.RegisterPrefab("DBManager", DBManagerPrefab);
         RegisterDesktop();
     }
