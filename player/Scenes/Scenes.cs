@@ -26,6 +26,7 @@ public static partial class Scenes
         Engine.RegisterScene("EG_Debriefing_Mobile", Debriefing);
         Engine.RegisterScene("EG00_Tutorial_A320", TutorialLevel);
         Engine.RegisterScene("EG01_Overrun_777", OverrunLevel);
+        Engine.RegisterScene("EG02_UnplannedDitching_A320", DitchingLevel);
         Engine.RegisterScene("EG03_AFatalEncounter", FatalEncounterLevel);
         Engine.RegisterScene("EG04_Survivor", SurvivorLevel);
         Engine.RegisterPrefab("DBManager", DBManagerPrefab);

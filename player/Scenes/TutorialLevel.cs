@@ -32,8 +32,7 @@ public static partial class Scenes
         // The markers beside the user's row (D19 on the aisle, F19 at the window) and the bag's place above D19.
         At("SeatPlaceholderOnAisle", cabin.plane, cabin.Floor(0f, row), 180f);
         At("LuggagePlaceholderOnAisle", cabin.plane, cabin.Floor(0f, row), 90f);
-        foreach (Transform bin in GameObject.Find("OverheadBins").transform)
-            if (bin.name != "OverheadBinDoor_" + (19 + 27)) Object.DestroyImmediate(bin.Find("LuggageOnShelf").gameObject);
+        Obj("LuggageOnShelf", GameObject.Find("OverheadBins/OverheadBin_D19").transform).AddComponent<MeshRenderer>();
 
         foreach (var (name, position) in new[] { ("InsidePlaneSoundFront", cabin.Floor(0f, door)), ("InsidePlaneSoundMid", cabin.Floor(0f, row)),
                                                   ("TunnelSound", cabin.Floor(-(w + 3.5f), door)), ("TunnelSoundSlow", cabin.Floor(-(w + 1f), door)) })
