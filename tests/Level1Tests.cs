@@ -8,36 +8,20 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Level;
 using Fatal = EvacGameErrorManager.FatalErrorCause;
 
 public class Level1Tests
 {
-    const string Button = "click Canvas/BehaviorPanel/PanelWithBehaviorButtons/BehaviorButton";   // 2 stand, 3 belt, 4 brace, 6 bag, 7 jump
-    static UserPassenger User => Scenes.Find<UserPassenger>();
-    static EvacGameLogger Logger => EvacGameLogger.loggerInstance;
+    // The behaviour buttons: 2 stand, 3 belt, 4 brace, 6 bag, 7 jump.
 
-    // Seconds on the scenario's clock since its start.
-    static double Clock()
-    {
-        var sim = SimulationManager.simulationManagerInstance;
-        DateTime Field(string name) => (DateTime)typeof(SimulationManager).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sim);
-        return (Field("currentTime") - Field("initialTime")).TotalSeconds;
-    }
-    // Runs frames until the condition holds, at most that many game seconds.
-    static void Play(Func<bool> until, float seconds = 150f)
-    {
-        for (int i = 0; i < seconds / Engine.FrameTime && !until(); i++) Engine.Step();
-    }
-    static void At(GameRun run, double clock, params string[] commands) { Play(() => Clock() > clock); run.Do(commands); }
+
 
     // From the menu's level 1 to the level.
     static GameRun Start()
     {
         var run = new GameRun("EG_Menu_Mobile");
-        run.Do("wait 1", "click GUI/QualityWarning/Base/Continue", "click GUI/Main/Base/Play", "tap GUI/Levels/LevelPanel/Level_01/Base", "wait 1");
-        run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
-        run.Do("click GUI/Loading/TouchToStartButton", "wait 1");
-        Assert.Equal("EG01_Overrun_777", run.Scene);
+        FromMenu(run, 1, "EG01_Overrun_777");
         return run;
     }
 
@@ -45,20 +29,20 @@ public class Level1Tests
     // walk to door 3, turn to 3L and go through it onto the wing, turn to the slide, jump, and walk off to the safe area.
     static void Evacuate(GameRun run, bool luggage = false)
     {
-        At(run, 103.5, Button + "4");
+        At(run, 103.5, BehaviorButton + "4");
         Play(() => !User.isBracing);
-        run.Do("wait 0.2", Button + "3");
+        run.Do("wait 0.2", BehaviorButton + "3");
         Play(() => !User.hasSeatBeltFastened);
-        run.Do("wait 0.2", Button + "2");
+        run.Do("wait 0.2", BehaviorButton + "2");
         Play(() => !User.isSeated);
         run.Do("axis Horizontal 1");
         Play(() => User.currentAisles.Count > 0 && User.currentLeafBehavior.Name == "Idle");
         run.Do("axis Horizontal 0", "wait 0.2");
         if (luggage)
         {
-            run.Do(Button + "6");
+            run.Do(BehaviorButton + "6");
             Play(() => User.hasLuggage, 10);
-            run.Do("wait 1", Button + "6", "wait 0.5", "axis HorizontalR 1", "wait 1.1", "axis HorizontalR 0");
+            run.Do("wait 1", BehaviorButton + "6", "wait 0.5", "axis HorizontalR 1", "wait 1.1", "axis HorizontalR 0");
         }
         float door = GameObject.Find("3L").transform.position.z;
         run.Do("axis Vertical 1");
@@ -67,21 +51,20 @@ public class Level1Tests
         Play(() => User.chosenExit == "3L");
         run.Do("axis Vertical 0", "axis HorizontalR -1", "wait 0.66", "axis HorizontalR 0", "axis Vertical 1");
         Play(() => User.avaiableBehaviors.Any(b => b.Name == "JumpAndSlide"));
-        run.Do("axis Vertical 0", "wait 0.1", Button + "7");
+        run.Do("axis Vertical 0", "wait 0.1", BehaviorButton + "7");
         Play(() => User.currentLeafBehavior.Name == "Idle");
         run.Do("axis Vertical 1");
         Play(() => run.Scene == "EG_Debriefing_Mobile", 20);
         run.Do("axis Vertical 0");
     }
 
-    static string Session(GameRun run) => StarterTests.Records(run).Last(r => r.Contains("\"type\":\"EGSession\""));
 
     [Fact]
     public void AGoldRunFromTheMenuIsScoredLoggedSentAndDebriefed()
     {
         using var run = Start();
-        At(run, 22, Button + "3");
-        At(run, 85, Button + "4");
+        At(run, 22, BehaviorButton + "3");
+        At(run, 85, BehaviorButton + "4");
         Evacuate(run);
         Assert.Equal(("Gold", (int)Logger.playSeconds, true), (Logger.currentBadge, Logger.timeScore, Logger.isCompleted));
         Assert.Equal(("Gold", Logger.timeScore), (PlayerPrefs.GetString("LV1BestScoreWings"), PlayerPrefs.GetInt("LV1BestTimeScore")));
@@ -125,17 +108,17 @@ public class Level1Tests
         Assert.InRange(Tip(run, "In case of aircraft instability or turbulence,\nfasten your seat belts", true), 3f, 4.5f);
         Assert.InRange(Clock(), 34, 34.1);
         // Fastened just before the window, released after it (61 s) and fastened again: no mistake.
-        At(run, 40, Button + "3");
-        At(run, 61, Button + "3");
-        At(run, 70, Button + "3");
-        At(run, 85, Button + "4");
+        At(run, 40, BehaviorButton + "3");
+        At(run, 61, BehaviorButton + "3");
+        At(run, 70, BehaviorButton + "3");
+        At(run, 85, BehaviorButton + "4");
         // Rising from the brace before the impact window ends (102 s) is a mistake: back to 78 s, the tip for its time.
-        At(run, 100.5, Button + "4");
+        At(run, 100.5, BehaviorButton + "4");
         Play(() => Logger.eventList.OfType<EvacGameFatalErrorLogEvent>().Count() == 2, 3);
         Assert.Equal(Fatal.NoBrace, Logger.eventList.OfType<EvacGameFatalErrorLogEvent>().Last().errorCause);
         Assert.InRange(Tip(run, "During an emergency landing, assume the\nbrace position with your seat belts fastened", false), 7.5f, 8.5f);
         Assert.InRange(Clock(), 78, 78.1);
-        At(run, 85, Button + "4");
+        At(run, 85, BehaviorButton + "4");
         // Rising after the window (in Evacuate, at 103.5 s) is right.
         Evacuate(run);
         Assert.Equal(2, Logger.eventList.OfType<EvacGameFatalErrorLogEvent>().Count());
@@ -147,7 +130,7 @@ public class Level1Tests
     public void TheBagCostsFiveSecondsAndSilverPauseStopsTheClockAndSound()
     {
         using var run = Start();
-        At(run, 22, Button + "3", "click Canvas/PausePanel/PauseButton");
+        At(run, 22, BehaviorButton + "3", "click Canvas/PausePanel/PauseButton");
         double clock = Clock();
         float played = Logger.playSeconds;
         var engine = GameObject.Find("EngineAudioSource").GetComponent<AudioSource>();
@@ -156,7 +139,7 @@ public class Level1Tests
         Assert.True(GameRun.Active("Canvas/PausePanel/PauseMenu"));
         run.Do("click Canvas/PausePanel/PauseMenu/Resume", "wait 1");
         Assert.True(Clock() > clock + 0.9 && Logger.playSeconds > played && engine.isPlaying);
-        At(run, 85, Button + "4");
+        At(run, 85, BehaviorButton + "4");
         Evacuate(run, luggage: true);
         Assert.Equal(EvacGameErrorManager.NonFatalErrorCause.TakenLuggage, Logger.eventList.OfType<EvacGameNonFatalErrorLogEventType>().Single().errorCause);
         Assert.Equal(("Silver", (int)Logger.playSeconds + 5), (Logger.currentBadge, Logger.timeScore));

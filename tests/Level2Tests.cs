@@ -8,43 +8,26 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Level;
 using Fatal = EvacGameErrorManager.FatalErrorCause;
 using NonFatal = EvacGameErrorManager.NonFatalErrorCause;
 
 public class Level2Tests
 {
-    const string Button = "click Canvas/BehaviorPanel/PanelWithBehaviorButtons/BehaviorButton";   // 2 stand, 3 belt, 4 brace, 5 raft seat, 7 door, 8 vest
-    static UserPassenger User => Scenes.Find<UserPassenger>();
-    static EvacGameLogger Logger => EvacGameLogger.loggerInstance;
+    // The behaviour buttons: 2 stand, 3 belt, 4 brace, 5 raft seat, 7 door, 8 vest.
 
-    static double Clock()
-    {
-        var sim = SimulationManager.simulationManagerInstance;
-        DateTime Field(string name) => (DateTime)typeof(SimulationManager).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sim);
-        return (Field("currentTime") - Field("initialTime")).TotalSeconds;
-    }
-    static void Play(Func<bool> until, float seconds = 150f)
-    {
-        for (int i = 0; i < seconds / Engine.FrameTime && !until(); i++) Engine.Step();
-    }
-    static void At(GameRun run, double clock, params string[] commands) { Play(() => Clock() > clock); run.Do(commands); }
-    static Fatal[] Fatals => Logger.eventList.OfType<EvacGameFatalErrorLogEvent>().Select(e => e.errorCause).ToArray();
     static NonFatal[] NonFatals => Logger.eventList.OfType<EvacGameNonFatalErrorLogEventType>().Select(e => e.errorCause).ToArray();
     static string Errors => string.Join(" ", Fatals) + " | " + string.Join(" ", NonFatals);
     static float WaterLevel => GameObject.Find("Water").transform.position.y;
-    static string Session(GameRun run) => StarterTests.Records(run).Last(r => r.Contains("\"type\":\"EGSession\""));
 
     // From the menu's level 2 to the level; the belt at 22 s, the brace at 60 s, unbraced after the impact.
     static GameRun Start()
     {
         var run = new GameRun("EG_Menu_Mobile");
-        run.Do("wait 1", "click GUI/QualityWarning/Base/Continue", "click GUI/Main/Base/Play", "tap GUI/Levels/LevelPanel/Level_02/Base", "wait 1");
-        run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
-        run.Do("click GUI/Loading/TouchToStartButton", "wait 1");
-        Assert.Equal("EG02_UnplannedDitching_A320", run.Scene);
-        At(run, 22, Button + "3");
-        At(run, 60, Button + "4");
-        At(run, 73.5, Button + "4");
+        FromMenu(run, 2, "EG02_UnplannedDitching_A320");
+        At(run, 22, BehaviorButton + "3");
+        At(run, 60, BehaviorButton + "4");
+        At(run, 73.5, BehaviorButton + "4");
         Play(() => !User.isBracing);
         return run;
     }
@@ -63,7 +46,7 @@ public class Level2Tests
     // Out of the seat with the belt unfastened, onto the aisle on the right.
     static void ToAisle(GameRun run)
     {
-        run.Do("wait 0.2", Button + "2");
+        run.Do("wait 0.2", BehaviorButton + "2");
         Play(() => !User.isSeated);
         run.Do("axis Horizontal 1");
         Play(() => User.currentAisles.Count > 0 && User.currentLeafBehavior.Name == "Idle");
@@ -77,7 +60,7 @@ public class Level2Tests
         Play(() => User.transform.position.z > -0.2f);
         run.Do("axis Vertical 0", "wait 0.3", "axis HorizontalR -1", "wait 1.1", "axis HorizontalR 0", "axis Vertical 1");
         Play(() => User.chosenExit == "1L");
-        run.Do("axis Vertical 0", "wait 0.5", Button + "8");
+        run.Do("axis Vertical 0", "wait 0.5", BehaviorButton + "8");
         Play(() => User.hasInflatedLiveVest, 5);
         run.Do("wait 0.3");
     }
@@ -88,17 +71,17 @@ public class Level2Tests
         using (var run = Start())
         {
             // Standing up without the vest: scolded, and after 10 s put back in the seat.
-            run.Do("wait 0.2", Button + "3");
+            run.Do("wait 0.2", BehaviorButton + "3");
             Play(() => !User.hasSeatBeltFastened, 5);
-            run.Do("wait 0.2", Button + "2");
+            run.Do("wait 0.2", BehaviorButton + "2");
             Play(() => Fatals.Length > 0, 20);
             Assert.Equal("NoTakeLifeVest | StandNoVest", Errors);
             Tip(run, "Take the life vest\nunder your seat");
             Assert.True(User.isSeated && User.currentSeat == User.initialSeat);
             // The vest taken, then inflated in the seat: the advice, and the vest deflated again.
-            run.Do("wait 0.2", Button + "8");
+            run.Do("wait 0.2", BehaviorButton + "8");
             Play(() => User.hasLifeVest, 10);
-            run.Do("wait 0.2", Button + "8");
+            run.Do("wait 0.2", BehaviorButton + "8");
             Play(() => Fatals.Length > 1, 10);
             Assert.Equal("NoTakeLifeVest EarlyInflateLiveVest | StandNoVest", Errors);
             Tip(run, "Do not inflate the life vest\ninside the aircraft");
@@ -115,7 +98,7 @@ public class Level2Tests
             var water = WaterLevel;
             Assert.True(Scenes.Find<WaterEffectManager>().activated);
             Assert.Equal(Scenes.CabinFloor - 0.2f, water, 3);
-            run.Do(Button + "7");
+            run.Do(BehaviorButton + "7");
             Play(() => Fatals.Length > 2 && WaterLevel > water + 1.9f, 5);
             Assert.Equal(Fatal.WaterDoor, Fatals[2]);   // (the redirecting passenger at 2R has logged a WrongDirection too)
             Assert.True(DrownEffect.instance.activated && WaterLevel > GameObject.Find("UserCamera").transform.position.y);
@@ -128,7 +111,7 @@ public class Level2Tests
             OntoTheRaft(run);
             run.Do("axis Vertical 1");
             Play(() => User.transform.position.x < -5.3f, 10);
-            run.Do("axis Vertical 0", "wait 0.3", Button + "5");
+            run.Do("axis Vertical 0", "wait 0.3", BehaviorButton + "5");
             Play(() => NonFatals.Contains(NonFatal.SitOnRaftBlocking), 5);
             Assert.Equal("NoTakeLifeVest EarlyInflateLiveVest WaterDoor | StandNoVest WrongDirection SitOnRaftBlocking", Errors);
             run.Do("wait 3");
@@ -137,13 +120,13 @@ public class Level2Tests
         using (var run = Start())
         {
             // The vest, the belt, out to the aisle leaving the bag, to 1L, onto the raft, the vest inflated there, sitting down.
-            run.Do("wait 0.2", Button + "8");
+            run.Do("wait 0.2", BehaviorButton + "8");
             Play(() => User.hasLifeVest, 10);
-            run.Do("wait 0.2", Button + "3");
+            run.Do("wait 0.2", BehaviorButton + "3");
             Play(() => !User.hasSeatBeltFastened, 5);
             ToAisle(run);
             OntoTheRaft(run);
-            run.Do(Button + "5");
+            run.Do(BehaviorButton + "5");
             Play(() => run.Scene == "EG_Debriefing_Mobile", 10);
             Assert.Equal(("Gold", (int)Logger.playSeconds, true), (Logger.currentBadge, Logger.timeScore, Logger.isCompleted));
             Assert.Equal("Gold", PlayerPrefs.GetString("LV2BestScoreWings"));

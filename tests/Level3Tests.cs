@@ -8,25 +8,13 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Level;
 using Fatal = EvacGameErrorManager.FatalErrorCause;
 
 public class Level3Tests
 {
-    const string Button = "click Canvas/BehaviorPanel/PanelWithBehaviorButtons/BehaviorButton";   // 2 stand, 3 belt, 6 warn, 7 open door or jump
-    static UserPassenger User => Scenes.Find<UserPassenger>();
-    static EvacGameLogger Logger => EvacGameLogger.loggerInstance;
-    static Fatal[] Fatals => Logger.eventList.OfType<EvacGameFatalErrorLogEvent>().Select(e => e.errorCause).ToArray();
+    // The behaviour buttons: 2 stand, 3 belt, 6 warn, 7 open door or jump.
 
-    static double Clock()
-    {
-        var sim = SimulationManager.simulationManagerInstance;
-        DateTime Field(string name) => (DateTime)typeof(SimulationManager).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sim);
-        return (Field("currentTime") - Field("initialTime")).TotalSeconds;
-    }
-    static void Play(Func<bool> until, float seconds = 150f)
-    {
-        for (int i = 0; i < seconds / Engine.FrameTime && !until(); i++) Engine.Step();
-    }
     static void Walk(GameRun run, Func<bool> until, float seconds = 20f) { run.Do("axis Vertical 1"); Play(until, seconds); run.Do("axis Vertical 0"); }
     static bool Offered(string behaviour) => User.avaiableBehaviors.Any(b => b.Name == behaviour);
     static bool Crashed(string path) => GameObject.Find(path).GetComponent<Animator>().GetBool("Crashed");
@@ -47,10 +35,7 @@ public class Level3Tests
     {
         var run = new GameRun("EG_Menu_Mobile");
         PlayerPrefs.SetString("LV2BestScoreWings", "Bronze");
-        run.Do("wait 1", "click GUI/QualityWarning/Base/Continue", "click GUI/Main/Base/Play", "tap GUI/Levels/LevelPanel/Level_03/Base", "wait 1");
-        run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
-        run.Do("click GUI/Loading/TouchToStartButton", "wait 1");
-        Assert.Equal("EG03_AFatalEncounter", run.Scene);
+        FromMenu(run, 3, "EG03_AFatalEncounter");
         return run;
     }
 
@@ -58,9 +43,9 @@ public class Level3Tests
     static void LeaveSeat(GameRun run)
     {
         Play(() => Clock() > 61.5);
-        run.Do(Button + "3");
+        run.Do(BehaviorButton + "3");
         Play(() => !User.hasSeatBeltFastened);
-        run.Do("wait 0.2", Button + "2");
+        run.Do("wait 0.2", BehaviorButton + "2");
         Play(() => !User.isSeated);
         run.Do("axis Horizontal 1");
         Play(() => User.currentAisles.Count > 0 && User.currentLeafBehavior.Name == "Idle");
@@ -83,7 +68,7 @@ public class Level3Tests
         using (var run = Start())
         {
             Play(() => Clock() > 15);
-            run.Do(Button + "3");
+            run.Do(BehaviorButton + "3");
             LeaveSeat(run);
             Turn(run, 180f);
             // Behind door 3 the luggage trap moves the clock on to 105 s; the luggager ahead holds his bag until warned.
@@ -91,13 +76,13 @@ public class Level3Tests
             Assert.InRange(Clock(), 105, 107);
             var luggager = GameObject.Find("LuggagerL").GetComponent<Passenger>();
             Assert.True(luggager.hasLuggage);
-            run.Do(Button + "6");
+            run.Do(BehaviorButton + "6");
             Play(() => !luggager.hasLuggage, 5);
             Walk(run, () => User.transform.position.z < GameObject.Find("4L").transform.position.z);
             Assert.True(Clock() >= 140);
             Turn(run, 270f);
             Walk(run, () => Offered("JumpAndSlide"), 3);
-            run.Do(Button + "7");
+            run.Do(BehaviorButton + "7");
             Play(() => User.chosenExit == "4L" && User.currentLeafBehavior.Name == "Idle", 10);
             Walk(run, () => run.Scene == "EG_Debriefing_Mobile");
             Assert.Equal(("EG_Debriefing_Mobile", "Gold", true, "Gold"), (run.Scene, Logger.currentBadge, Logger.isCompleted, PlayerPrefs.GetString("LV3BestScoreWings")));
@@ -116,7 +101,7 @@ public class Level3Tests
             Tip("During the taxi phase,\nkeep your seat belts fastened");
             Assert.Equal((21, false, false, true), (Math.Round(Clock()), Crashed("A320_Extern"), Crashed("PlaneAndPlaceholders/B777Prefab/B777/Sez_A"), GameRun.Active("PlaneAndPlaceholders/B777Prefab/B777/Sez_A_Intact")));
             Play(() => Clock() > 25);
-            run.Do(Button + "3");
+            run.Do(BehaviorButton + "3");
             // Standing still in the aisle where the smoke reaches row 20: after 7 s the user chokes, and goes on from there.
             LeaveSeat(run);
             Play(() => Fatals.Length > 1, 10);
@@ -130,7 +115,7 @@ public class Level3Tests
             Walk(run, () => User.transform.position.z < GameObject.Find("3L").transform.position.z);
             Turn(run, 270f);
             Walk(run, () => Offered("OpenFloorLevelDoor"), 3);
-            run.Do(Button + "7");
+            run.Do(BehaviorButton + "7");
             Play(() => Fatals.Length > 2, 5);
             Assert.Equal(Fatal.DebrisDoor, Fatals[2]);
             var scrap = GameObject.Find("Scrap").GetComponent<Animator>();

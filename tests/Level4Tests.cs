@@ -8,27 +8,13 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Level;
 using Fatal = EvacGameErrorManager.FatalErrorCause;
 
 public class Level4Tests
 {
-    const string Button = "click Canvas/BehaviorPanel/PanelWithBehaviorButtons/BehaviorButton";   // 1 left exit, 2 stand, 3 belt, 4 brace or right exit, 7 jump, 8 mask
-    static UserPassenger User => Scenes.Find<UserPassenger>();
-    static EvacGameLogger Logger => EvacGameLogger.loggerInstance;
+    // The behaviour buttons: 1 left exit, 2 stand, 3 belt, 4 brace or right exit, 7 jump, 8 mask.
 
-    // Seconds on the scenario's clock since its start.
-    static double Clock()
-    {
-        var sim = SimulationManager.simulationManagerInstance;
-        DateTime Field(string name) => (DateTime)typeof(SimulationManager).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sim);
-        return (Field("currentTime") - Field("initialTime")).TotalSeconds;
-    }
-    // Runs frames until the condition holds, at most that many game seconds.
-    static void Play(Func<bool> until, float seconds = 100f)
-    {
-        for (int i = 0; i < seconds / Engine.FrameTime && !until(); i++) Engine.Step();
-    }
-    static void At(GameRun run, double clock, params string[] commands) { Play(() => Clock() > clock); run.Do(commands); }
     static Fatal[] Mistakes() => Logger.eventList.OfType<EvacGameFatalErrorLogEvent>().Select(e => e.errorCause).ToArray();
     static bool InState(string state) => User.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 
@@ -53,21 +39,18 @@ public class Level4Tests
     static GameRun Start()
     {
         var run = new GameRun("EG_Menu_Mobile");
-        run.Do("wait 1", "click GUI/QualityWarning/Base/Continue", "click GUI/Main/Base/Play", "tap GUI/Levels/LevelPanel/Level_04/Base", "wait 1");
-        run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
-        run.Do("click GUI/Loading/TouchToStartButton", "wait 1");
-        Assert.Equal("EG04_Survivor", run.Scene);
+        FromMenu(run, 4, "EG04_Survivor");
         return run;
     }
 
     // After the crash: rise from the brace, release the belt, stand and step left onto the aisle, beside the exits.
     static void ToTheAisle(GameRun run)
     {
-        At(run, 60.2, Button + "4");
+        At(run, 60.2, BehaviorButton + "4");
         Play(() => !User.isBracing, 5);
-        run.Do("wait 0.2", Button + "3");
+        run.Do("wait 0.2", BehaviorButton + "3");
         Play(() => !User.hasSeatBeltFastened, 5);
-        run.Do("wait 0.2", Button + "2");
+        run.Do("wait 0.2", BehaviorButton + "2");
         Play(() => !User.isSeated, 5);
         run.Do("axis Horizontal -1");
         Play(() => User.currentAisles.Count > 0 && User.currentLeafBehavior.Name == "Idle", 10);
@@ -77,7 +60,7 @@ public class Level4Tests
     // Through the left exit beside the aisle, out on the wing facing away from the cabin.
     static void OntoTheWing(GameRun run)
     {
-        run.Do("wait 0.2", Button + "1");
+        run.Do("wait 0.2", BehaviorButton + "1");
         Play(() => User.chosenExit == "LeftOverwing2" && User.currentLeafBehavior.Name == "Idle", 20);
         Assert.Equal(("LeftOverwing2", true), (User.chosenExit, GameObject.Find("LeftOverwing2").GetComponent<Door>().open));
         run.Do("wait 0.3");
@@ -90,16 +73,16 @@ public class Level4Tests
         {
             // No mask by 33 s: suffocating, back to 24 s; then the mask on, in time.
             Assert.Equal(24, Math.Round(Mistake(run, Fatal.NoOxygenMask, "EGOBump", "When the oxygen mask drops down,\nwear it immediately")));
-            run.Do("wait 0.2", Button + "8");
-            At(run, 41, Button + "3");
+            run.Do("wait 0.2", BehaviorButton + "8");
+            At(run, 41, BehaviorButton + "3");
             // No brace at the crash: the bump, back to 48 s with the fuselage whole again; braced the second time.
             Assert.Equal(48, Math.Round(Mistake(run, Fatal.NoBrace, "EGOBump", "During an emergency landing, assume the\nbrace position with your seat belts fastened")));
             Assert.False(GameObject.Find("Sez_A").GetComponent<Animator>().GetBool("Crashed"));
             Assert.NotNull(User.oxygenMask);
-            At(run, 50, Button + "4");
+            At(run, 50, BehaviorButton + "4");
             ToTheAisle(run);
             // The right exit, with the fire behind it: burnt, then back on the aisle before it, the exit shut.
-            run.Do(Button + "4");
+            run.Do(BehaviorButton + "4");
             Mistake(run, Fatal.FireDoor, "DeathFireSeated", "When there is fire behind a door,\ndo not open it");
             Assert.False(GameObject.Find("RightOverwing2").GetComponent<Door>().open);
             Assert.InRange(Vector3.Distance(GameObject.Find("RightOverwing2/AislePlace").transform.position, User.transform.position), 0f, 0.05f);
@@ -116,15 +99,15 @@ public class Level4Tests
 
         using (var run = Start())
         {
-            At(run, 25, Button + "8");
-            At(run, 41, Button + "3");
-            At(run, 50, Button + "4");
+            At(run, 25, BehaviorButton + "8");
+            At(run, 41, BehaviorButton + "3");
+            At(run, 50, BehaviorButton + "4");
             ToTheAisle(run);
             OntoTheWing(run);
             // Turn to the slide behind, jump, and walk off to the safe area.
             run.Do("axis HorizontalR -1", "wait 1.1", "axis HorizontalR 0", "axis Vertical 1");
             Play(() => User.avaiableBehaviors.Any(b => b.Name == "JumpAndSlide"), 10);
-            run.Do("axis Vertical 0", "wait 0.1", Button + "7");
+            run.Do("axis Vertical 0", "wait 0.1", BehaviorButton + "7");
             Play(() => User.currentLeafBehavior.Name == "Idle", 10);
             run.Do("axis Vertical 1");
             Play(() => run.Scene == "EG_Debriefing_Mobile", 20);

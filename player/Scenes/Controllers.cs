@@ -102,6 +102,8 @@ public static partial class Scenes
         }
         c.State("Locomotion.ExitOnWings", 2f).Moves(new Vector3(0f, 0f, 0.75f));
         c.State("Locomotion.ExitOnRaft", 2f).Moves(new Vector3(0f, 0f, 0.5f));
+        // The user steps out while still walking up to the door.
+        foreach (var exit in new[] { "ExitOnWings", "ExitOnRaft" }) c.Transition("Locomotion.WalkRun", "Locomotion." + exit).WhenTrigger(exit);
         c.Transition(idle, "Locomotion.TurnOnSpot").WhenGreater("Direction", 40f).WhenLess("Speed", 0.1f);
         c.Transition(idle, "Locomotion.TurnOnSpot").WhenLess("Direction", -40f).WhenLess("Speed", 0.1f);
         c.Transition("Locomotion.TurnOnSpot", idle).AtEnd();
