@@ -48,7 +48,25 @@ public static partial class Scenes
         var go = Obj("DBManager");
         go.AddComponent<DBManager>().serverUrl = Options.Server.TrimEnd('/') + "/prepareforimpact/prepare_app.php";
         go.AddComponent<DoOnMainThread>();
+        go.AddComponent<RecordPrinter>();
         return go;
+    }
+
+    // Prints how many records logData.db holds each time DBManager's threads save one or empty the file after an upload.
+    class RecordPrinter : MonoBehaviour
+    {
+        long length = -1;
+        void Update()
+        {
+            var file = new System.IO.FileInfo(Application.persistentDataPath + "/logData.db");
+            long now = file.Exists ? file.Length : 0;
+            if (now == length || !file.Exists) return;
+            length = now;
+            using var reader = new System.IO.StreamReader(new System.IO.FileStream(file.FullName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite));
+            int lines = 0;
+            while (reader.ReadLine() != null) lines++;
+            Engine.Out("[records] " + lines + " in logData.db");
+        }
     }
 
     // ---- building blocks ----
