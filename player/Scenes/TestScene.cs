@@ -48,9 +48,5 @@ public static partial class Scenes
     }
 
     // A menu panel starts closed, as the scene holds it; its manager opens it.
-    static MobileMenu Menu(Transform panel)
-    {
-        var menu = panel.gameObject.AddComponent<MobileMenu>();
-        return menu;
-    }
+    static MobileMenu Menu(Transform panel) { return panel.gameObject.AddComponent<MobileMenu>(); }
 }

@@ -93,7 +93,7 @@ namespace UnityEngine
         public bool enabled
         {
             get { return isEnabled; }
-            set { if (isEnabled == value) return; isEnabled = value; Engine.EnabledChanged(this); }
+            set { isEnabled = value; }
         }
         public bool isActiveAndEnabled { get { return isEnabled && owner != null && owner.activeInHierarchy; } }
     }

@@ -242,17 +242,16 @@ namespace UnityEngine
     // Fed by the player: keys are down for one frame, axes hold their value until changed, a touch lasts its phases.
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         internal static readonly bool[] mouse = new bool[3], mouseUp = new bool[3], mouseDown = new bool[3];
         internal static readonly Queue<Touch[]> touchFrames = new Queue<Touch[]>();
         static Touch[] current = new Touch[0];
 
-        internal static void Reset() { down.Clear(); held.Clear(); up.Clear(); axes.Clear(); touchFrames.Clear(); current = new Touch[0]; }
+        internal static void Reset() { down.Clear(); axes.Clear(); touchFrames.Clear(); current = new Touch[0]; }
         internal static void EndFrame()
         {
-            foreach (var k in down) held.Remove(k);
-            down.Clear(); up.Clear();
+            down.Clear();
             for (int i = 0; i < 3; i++) { mouseUp[i] = mouseDown[i] = false; }
             current = touchFrames.Count > 0 ? touchFrames.Dequeue() : new Touch[0];
             if (current.Length > 0) mousePosition = current[0].position;
@@ -263,8 +262,7 @@ namespace UnityEngine
         public static bool GetButton(string buttonName) { return GetAxis(buttonName) != 0f; }
         public static bool GetButtonDown(string buttonName) { return false; }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+        public static bool GetKey(KeyCode key) { return down.Contains(key); }
         public static bool GetMouseButton(int button) { return mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
         public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
@@ -283,7 +281,6 @@ namespace UnityEngine.StandIn
     public static class PlayerInput
     {
         public static void KeyDown(KeyCode key) { Input.down.Add(key); }
-        public static void KeyHold(KeyCode key, bool held) { if (held) Input.held.Add(key); else { Input.held.Remove(key); Input.up.Add(key); } }
         public static void SetAxis(string name, float value) { Input.axes[name] = value; }
         public static void Mouse(int button, bool pressed)
         {
@@ -291,7 +288,6 @@ namespace UnityEngine.StandIn
             if (!pressed && Input.mouse[button]) Input.mouseUp[button] = true;
             Input.mouse[button] = pressed;
         }
-        public static void MouseAt(Vector2 position) { Input.mousePosition = position; }
         // A finger from one point to another: Began, Moved frames, Ended.
         public static void Touch(Vector2 from, Vector2 to, int moveFrames)
         {

@@ -29,7 +29,6 @@ namespace UnityEngine.StandIn
         public static int FrameSleepMs = 1;
         public static bool QuitRequested { get; internal set; }
         public static string ActiveScene { get; private set; } = "";
-        public static string ScenePlayerWillStart { get; set; }
 
         public static void Out(string line) { Output(line); }
 
@@ -55,7 +54,6 @@ namespace UnityEngine.StandIn
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
         public static void RegisterPrefab(string resourcePath, Func<GameObject> build) { prefabBuilders[resourcePath] = build; }
-        public static bool HasScene(string name) { return scenes.ContainsKey(name); }
         internal static void AddSystem(int order, Action step) { systems.Add((order, step)); systems.Sort((a, b) => a.order.CompareTo(b.order)); }
 
         // Builds a scene object tree, as a scene file would: components' Awake runs once the builder has set their fields.
@@ -87,13 +85,18 @@ namespace UnityEngine.StandIn
             foreach (var s in systems.Where(s => s.order < 0).ToList()) s.step();
             foreach (var m in Live<MonoBehaviour>().ToList())
                 if (!m.started && m.awoken && m.isActiveAndEnabled && !m.IsDestroyed) { m.started = true; Call(m, "Start"); }
-            foreach (var m in Live<MonoBehaviour>().ToList()) if (m.started && m.isActiveAndEnabled && !m.IsDestroyed) Call(m, "Update");
+            Broadcast("Update");
             RunCoroutines();
             foreach (var s in systems.Where(s => s.order >= 0).ToList()) s.step();
-            foreach (var m in Live<MonoBehaviour>().ToList()) if (m.started && m.isActiveAndEnabled && !m.IsDestroyed) Call(m, "LateUpdate");
-            foreach (var m in Live<MonoBehaviour>().ToList()) if (m.started && m.isActiveAndEnabled && !m.IsDestroyed) Call(m, "OnGUI");
+            Broadcast("LateUpdate");
+            Broadcast("OnGUI");
             EndOfFrame();
             if (FrameSleepMs > 0) System.Threading.Thread.Sleep(FrameSleepMs);
+        }
+        // A per-frame message to every started, enabled script on an active object.
+        static void Broadcast(string message)
+        {
+            foreach (var m in Live<MonoBehaviour>().ToList()) if (m.started && m.isActiveAndEnabled && !m.IsDestroyed) Call(m, message);
         }
         public static void Run(float seconds)
         {
@@ -166,7 +169,6 @@ namespace UnityEngine.StandIn
             if (building > 0 || go.isAsset) return;
             foreach (var d in Descendants(go)) if (d.activeInHierarchy) foreach (var m in d.components.OfType<MonoBehaviour>().ToList()) if (!m.IsDestroyed) Awake(m);
         }
-        internal static void EnabledChanged(Behaviour b) { }
 
         // ---- messages ----
         static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
@@ -345,14 +347,6 @@ namespace UnityEngine.StandIn
                     f.SetValue(c, nl);
                 }
             }
-        }
-
-        // Prints an object's hierarchy path, e.g. "Canvas/PausePanel/PauseButton".
-        public static string PathOf(GameObject go)
-        {
-            string p = go.name;
-            for (var t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
-            return p;
         }
     }
 }

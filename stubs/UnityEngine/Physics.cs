@@ -227,7 +227,8 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
+    // A sphere or capsule: the points within r of a segment.
+    public abstract class RoundCollider : Collider
     {
         public override Bounds bounds { get { Segment(out var p0, out var p1, out var r); return Round.Box(p0, p1, r); } }
         internal override Vector3 Closest(Vector3 p) { Segment(out var p0, out var p1, out var r); return Round.Closest(p, p0, p1, r); }
@@ -236,6 +237,10 @@ namespace UnityEngine
             Segment(out var p0, out var p1, out var r);
             return Round.Cast(p0, p1, r + inflate, origin, dir, out distance, out normal, out inside);
         }
+    }
+
+    public class SphereCollider : RoundCollider
+    {
         public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
         internal override bool Segment(out Vector3 p0, out Vector3 p1, out float r)
@@ -246,15 +251,8 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : Collider
+    public class CapsuleCollider : RoundCollider
     {
-        public override Bounds bounds { get { Segment(out var p0, out var p1, out var r); return Round.Box(p0, p1, r); } }
-        internal override Vector3 Closest(Vector3 p) { Segment(out var p0, out var p1, out var r); return Round.Closest(p, p0, p1, r); }
-        internal override bool Cast(Vector3 origin, Vector3 dir, float inflate, out float distance, out Vector3 normal, out bool inside)
-        {
-            Segment(out var p0, out var p1, out var r);
-            return Round.Cast(p0, p1, r + inflate, origin, dir, out distance, out normal, out inside);
-        }
         public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
         public float height = 2f;
