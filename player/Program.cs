@@ -77,7 +77,7 @@ public class Options
 {
     public string DataDir = "playerdata";
     public string Scene = Scenes.First;
-    public string Server = "http://127.0.0.1:8642";
+    public string Server = "http://127.0.0.1:8642/";
     public bool RefuseSignIn, NonFearful;
     public SystemLanguage Language = SystemLanguage.English;
 

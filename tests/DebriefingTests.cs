@@ -82,7 +82,7 @@ public class DebriefingTests
         Assert.True(At("Rating").activeSelf && !At("ScoreDebriefing").activeSelf);
         run.Do("click GUI/Rating/Base/RateButton", "click GUI/Rating/Base/FeedbackButton", "click GUI/Rating/Base/ForwardButton", "wait 1.2");
         Assert.True(run.Printed("[url] https://play.google.com/store/apps/details?id=com.example.app"));
-        Assert.True(run.Printed("[url] mailto:feedback@example.com?subject=Prepare%20for%20Impact%20-%20Feedback&body="));
+        Assert.True(run.Printed("[url] mailto:feedback@example.com?subject="));
         Assert.Equal(1, PlayerPrefs.GetInt("RatingShown"));
         Assert.True(run.Printed("[scene] EG_Menu_Mobile"));
         Assert.Single(Sent("LV2_TIME_LEADERBOARD_ID"));

@@ -24,7 +24,7 @@ public class TelemetryTests
             process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" {Port} \"{Dir}\"") { RedirectStandardOutput = true });
             Assert.Contains("listening", process.StandardOutput.ReadLine());
         }
-        public string Url => "http://127.0.0.1:" + Port;
+        public string Url => "http://127.0.0.1:" + Port + "/";
         public string Records => File.Exists(Path.Combine(Dir, "records.jsonl")) ? File.ReadAllText(Path.Combine(Dir, "records.jsonl")) : "";
         public void Dispose() { process.Kill(); process.WaitForExit(); }
     }
@@ -33,7 +33,7 @@ public class TelemetryTests
     public void RecordsWaitWhileTheServerIsDownAndGoOutWhenItIsUp()
     {
         using var server = new Server();
-        using var run = new GameRun(configure: o => o.Server = "http://127.0.0.1:" + (server.Port + 1));
+        using var run = new GameRun(configure: o => o.Server = "http://127.0.0.1:" + (server.Port + 1) + "/");
         run.Until(() => File.Exists(run.LogFile) && File.ReadAllLines(run.LogFile).Length == 1);
         Assert.Single(File.ReadAllLines(run.LogFile));
         string id = PlayerPrefs.GetString("DeviceID");
@@ -45,7 +45,7 @@ public class TelemetryTests
         Assert.Empty(File.ReadAllLines(run.LogFile));
 
         using var client = new HttpClient();
-        var answer = client.PostAsync(server.Url + "/prepareforimpact/prepare_app.php",
+        var answer = client.PostAsync(server.Url,
             new FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("request", "send"),
                 new System.Collections.Generic.KeyValuePair<string, string>("data", "[{\"type\":\"X\",\"data\":{}}]") })).Result;
         Assert.Equal(HttpStatusCode.Unauthorized, answer.StatusCode);

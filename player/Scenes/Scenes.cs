@@ -46,7 +46,7 @@ public static partial class Scenes
     static GameObject DBManagerPrefab()
     {
         var go = Obj("DBManager");
-        go.AddComponent<DBManager>().serverUrl = Options.Server.TrimEnd('/') + "/prepareforimpact/prepare_app.php";
+        go.AddComponent<DBManager>().serverUrl = Options.Server;
         go.AddComponent<DoOnMainThread>();
         go.AddComponent<RecordPrinter>();
         return go;
