@@ -34,7 +34,6 @@ public class Level3Tests
     static GameRun Start()
     {
         var run = new GameRun("EG_Menu_Mobile");
-        PlayerPrefs.SetString("LV2BestScoreWings", "Bronze");
         FromMenu(run, 3, "EG03_AFatalEncounter");
         return run;
     }

@@ -27,10 +27,12 @@ public static class Level
     }
     public static void At(GameRun run, double clock, params string[] commands) { Play(() => Clock() > clock); run.Do(commands); }
 
-    // From the menu's level N (its page tapped, then "touch to start") to the level's scene.
+    // From the menu's level N (its page, unlocked by the tutorial and the previous level, tapped, then "touch to start") to the level's scene.
     public static void FromMenu(GameRun run, int level, string scene, bool firstVisit = true)
     {
-        run.Do("wait 1", firstVisit ? "click GUI/QualityWarning/Base/Continue" : "wait 0", "click GUI/Main/Base/Play", $"tap GUI/Levels/LevelPanel/Level_0{level}/Base", "wait 1");
+        if (level > 0) PlayerPrefs.SetInt("TutorialPlayed", 1);
+        if (level > 1 && !PlayerPrefs.HasKey($"LV{level - 1}BestScoreWings")) PlayerPrefs.SetString($"LV{level - 1}BestScoreWings", "Bronze");
+        run.Do("wait 1", firstVisit ? "click GUI/QualityWarning/Base/Continue" : "wait 0", "click GUI/Main/Base/Play", $"tap GUI/Levels/LevelPanel/Level_0{level}/Base/Unlocked", "wait 1");
         run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
         run.Do("click GUI/Loading/TouchToStartButton", "wait 1");
         Assert.Equal(scene, run.Scene);

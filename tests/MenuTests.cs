@@ -40,10 +40,15 @@ public class MenuTests
         foreach (var link in new[] { "MoreGames", "Site", "Facebook", "Twitter", "YouTube" }) run.Do("click GUI/Main/Base/" + link);
         Assert.True(run.Printed("[url] http://studio.example/apps/") && run.Printed("[url] https://www.youtube.com/user/ExampleStudio"));
 
-        run.Do("click GUI/Main/Base/Play", "swipe 300 200 200 200", "wait 1");
+        // On a new profile a locked level's page takes no tap; the tutorial and the level before it unlock it.
+        run.Do("click GUI/Main/Base/Play", "tap GUI/Levels/LevelPanel/Level_02/Base/Locked/Label_Locked", "wait 1");
+        Assert.True(Open("Levels") && !run.Printed("[scene] EG02"));
+        PlayerPrefs.SetInt("TutorialPlayed", 1);
+        PlayerPrefs.SetString("LV1BestScoreWings", "Bronze");
+        run.Do("key Escape", "click GUI/Main/Base/Play", "swipe 300 200 200 200", "wait 1");
         Assert.Equal(-340f, CarouselX);
         Assert.False(GameRun.Active("Scene/Aircraft"));
-        run.Do("tap GUI/Levels/LevelPanel/Level_02/Base", "wait 1");
+        run.Do("tap GUI/Levels/LevelPanel/Level_02/Base/Unlocked", "wait 1");
         Assert.True(Open("Loading"));
         Assert.Equal("AIRBUS A320", GameObject.Find("GUI/Loading/PlaneText").GetComponent<Text>().text);
         Assert.True(GameRun.Active("GUI/Loading/Base/Here2"));

@@ -21,7 +21,7 @@ public class TutorialTests
 
     static void StartTutorial(GameRun run, bool first = true)
     {
-        run.Do("wait 1", first ? "click GUI/QualityWarning/Base/Continue" : "wait 0", "click GUI/Main/Base/Play", "tap GUI/Levels/LevelPanel/Level_00/Base", "wait 1");
+        run.Do("wait 1", first ? "click GUI/QualityWarning/Base/Continue" : "wait 0", "click GUI/Main/Base/Play", "tap GUI/Levels/LevelPanel/Level_00/Base/Unlocked", "wait 1");
         run.Until(() => GameRun.Active("GUI/Loading/TouchToStartButton"));
         run.Do("click GUI/Loading/TouchToStartButton", "wait 2");
         Assert.Equal("EG00_Tutorial_A320", run.Scene);

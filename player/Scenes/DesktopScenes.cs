@@ -61,7 +61,10 @@ public static partial class Scenes
         controller.wingsToFrontCameraPlaceholder = At("WingsToFrontCameraPlaceholder", cabin.plane, new Vector3(-8f, CabinFloor + 1f, wing), 20f);
         controller.wingsToBackCameraPlaceholder = At("WingsToBackCameraPlaceholder", cabin.plane, new Vector3(-8f, CabinFloor + 1f, wing), 160f);
         At("FrontDoorCamera", null, cabin.Floor(0f, cabin.front - 1f) + Vector3.up * 1.7f, 180f).gameObject.AddComponent<Camera>();
-        At("TopCamera", null, cabin.Floor(0f, wing) + Vector3.up * 20f, 0f).gameObject.AddComponent<Camera>();
+        // TopCamera looks straight down, its local Y forwards, over the cabin inside the z range (-10, 10) that DoubleCameraManager keeps it in.
+        var top = At("TopCamera", null, cabin.Floor(0f, -5f) + Vector3.up * 20f, 0f);
+        top.rotation = Quaternion.Euler(90f, 0f, 0f);
+        top.gameObject.AddComponent<Camera>();
         Obj("DoubleCameraManager").AddComponent<DoubleCameraManager>();
 
         Obj("UserStartMenu").AddComponent<UserStartMenu>().guiSkin = skin;

@@ -69,7 +69,7 @@ public static partial class Scenes
         Button(at["Audio"], "Toggle_Enabled", () => manager.SetSubtitles(1));
         Button(at["Audio"], "Toggle_Disabled", () => manager.SetSubtitles(0));
 
-        // The carousel: each level's page is a touch panel; a tap on it (no swipe) starts that level.
+        // The carousel: the part of each level's page shown while it is unlocked is a touch panel; a tap on it (no swipe) starts that level.
         var levels = page["Levels"].transform;
         var panel = Ui("LevelPanel", levels);
         var points = Ui("PointsPanel", levels);
@@ -77,8 +77,8 @@ public static partial class Scenes
         {
             int n = i;
             var level = Ui("Level_0" + i, panel);
-            level.gameObject.AddComponent<EGTouchPanel>().myLevel = i;
             var unlocked = Ui("Unlocked", Ui("Base", level));
+            unlocked.gameObject.AddComponent<EGTouchPanel>().myLevel = i;
             Label(unlocked, "Label_Description1", levelTitles[i]);
             Label(unlocked, "Label_Description2", "Not played yet");
             foreach (var name in new[] { "Label_BestScore", "Label_Trophy", "Label_Score" })
