@@ -25,9 +25,8 @@ public class Level1Tests
         return run;
     }
 
-    // After the impact: rise, release the belt, stand, step out to the aisle (taking the bag down and dropping it, if asked),
-    // walk to door 3, turn to 3L and go through it onto the wing, turn to the slide, jump, and walk off to the safe area.
-    static void Evacuate(GameRun run, bool luggage = false)
+    // After the impact: rise, release the belt, stand and step out to the left aisle.
+    static void ToTheAisle(GameRun run)
     {
         At(run, 103.5, BehaviorButton + "4");
         Play(() => !User.isBracing);
@@ -38,6 +37,13 @@ public class Level1Tests
         run.Do("axis Horizontal 1");
         Play(() => User.currentAisles.Count > 0 && User.currentLeafBehavior.Name == "Idle");
         run.Do("axis Horizontal 0", "wait 0.2");
+    }
+
+    // Out to the aisle (taking the bag down and dropping it, if asked), walk to door 3, turn to 3L and go through it onto
+    // the wing, turn to the slide, jump, and walk off to the safe area.
+    static void Evacuate(GameRun run, bool luggage = false)
+    {
+        ToTheAisle(run);
         if (luggage)
         {
             run.Do(BehaviorButton + "6");
@@ -143,6 +149,41 @@ public class Level1Tests
         Evacuate(run, luggage: true);
         Assert.Equal(EvacGameErrorManager.NonFatalErrorCause.TakenLuggage, Logger.eventList.OfType<EvacGameNonFatalErrorLogEventType>().Single().errorCause);
         Assert.Equal(("Silver", (int)Logger.playSeconds + 5), (Logger.currentBadge, Logger.timeScore));
+    }
+
+    [Fact]
+    public void TheCabinSideStopsTheUserAndWalkingOffTheWingAwayFromItsSlideIsAFall()
+    {
+        using var run = Start();
+        At(run, 22, BehaviorButton + "3");
+        At(run, 85, BehaviorButton + "4");
+        ToTheAisle(run);
+        // Into the cabin's side just in front of door 3: the user stops at the wall, on the cabin floor.
+        var door = GameObject.Find("3L").transform.position;
+        run.Do("axis Vertical 1");
+        Play(() => User.transform.position.z > door.z + 0.75f);
+        run.Do("axis Vertical 0");
+        Turn(run, 270f);
+        run.Do("axis Vertical 1", "wait 3", "axis Vertical 0");
+        Assert.True(User.transform.position.x > door.x && User.transform.position.y == Scenes.CabinFloor, User.transform.position.ToString());
+        // Along the wall to the door, once open, and out through it onto the wing; on along the wing, and off its trailing
+        // edge away from the slide: the fall, back by the door.
+        Play(() => GameObject.Find("3L").GetComponent<Door>().open, 10);
+        Turn(run, 180f);
+        run.Do("axis Vertical 1");
+        Play(() => User.chosenExit == "3L", 10);
+        run.Do("axis Vertical 0");
+        Play(() => User.currentLeafBehavior.Name == "Idle", 10);
+        run.Do("axis Vertical 1");
+        Play(() => User.transform.position.x < door.x - 5f, 10);
+        run.Do("axis Vertical 0");
+        Turn(run, 180f);
+        run.Do("axis Vertical 1");
+        Play(() => Fatals.Length > 0, 10);
+        run.Do("axis Vertical 0");
+        Assert.Equal(new[] { Fatal.FallFromWings }, Fatals);
+        Tip(run, "Leave the wings\nusing the wing slides", true);
+        Assert.True(Vector3.Distance(GameObject.Find("3L/OutsideRespawnPlace").transform.position, User.transform.position) < 0.1f);
     }
 
     [Fact]

@@ -19,17 +19,6 @@ public class Level3Tests
     static bool Offered(string behaviour) => User.avaiableBehaviors.Any(b => b.Name == behaviour);
     static bool Crashed(string path) => GameObject.Find(path).GetComponent<Animator>().GetBool("Crashed");
 
-    // Turns the user on the spot to that heading, finely at the end, so that the walk keeps to the aisle.
-    static void Turn(GameRun run, float yaw)
-    {
-        float Off() => Mathf.DeltaAngle(User.transform.eulerAngles.y, yaw);
-        run.Do("axis HorizontalR " + Mathf.Sign(Off()));
-        Play(() => Mathf.Abs(Off()) < 8f, 5);
-        run.Do("axis HorizontalR " + 0.1f * Mathf.Sign(Off()));
-        Play(() => Mathf.Abs(Off()) < 0.5f, 5);
-        run.Do("axis HorizontalR 0");
-    }
-
     // From the menu's level 3 (level 2 done) to the level.
     static GameRun Start()
     {

@@ -27,6 +27,17 @@ public static class Level
     }
     public static void At(GameRun run, double clock, params string[] commands) { Play(() => Clock() > clock); run.Do(commands); }
 
+    // Turns the user on the spot to that heading, finely at the end, so that a walk keeps to its line.
+    public static void Turn(GameRun run, float yaw)
+    {
+        float Off() => Mathf.DeltaAngle(User.transform.eulerAngles.y, yaw);
+        run.Do("axis HorizontalR " + Mathf.Sign(Off()));
+        Play(() => Mathf.Abs(Off()) < 8f, 5);
+        run.Do("axis HorizontalR " + 0.1f * Mathf.Sign(Off()));
+        Play(() => Mathf.Abs(Off()) < 0.5f, 5);
+        run.Do("axis HorizontalR 0");
+    }
+
     // From the menu's level N (its page, unlocked by the tutorial and the previous level, tapped, then "touch to start") to the level's scene.
     public static void FromMenu(GameRun run, int level, string scene, bool firstVisit = true)
     {

@@ -95,6 +95,7 @@ public static partial class Scenes
             foreach (var side in new[] { "L", "R" })
                 BuildDoor(cabin, exitsRoot, pair.Key + side, side == "L" ? -1f : 1f, pair.Value, pair.Key == layout.wingDoor, pair.Key == 1 ? 1f : -1f, options);
         BuildWings(cabin, exits, exitsRoot, options, layout.wingDoor);
+        BuildWalls(cabin, body.transform);
 
         var step = Obj("StepCube", plane);
         step.layer = LayerMask.NameToLayer("PlayerBlocker");
@@ -277,6 +278,37 @@ public static partial class Scenes
         return slide;
     }
 
+    // The cabin's sides and ends beside the floor, solid on the Default layer; at each exit a leaf that stands while its door is shut.
+    static void BuildWalls(Cabin cabin, Transform body)
+    {
+        var walls = Obj("Walls", body).transform;
+        float w = cabin.halfWidth + 0.05f, front = cabin.front + 1.5f, back = cabin.back - 1.5f;
+        foreach (var sign in new[] { -1f, 1f })
+        {
+            float from = front;
+            foreach (var door in cabin.doors.Values.Where(d => d.transform.position.x * sign > 0f).OrderByDescending(d => d.transform.position.z))
+            {
+                float z = door.transform.position.z, half = door.isFloorLevel ? 0.5f : 0.4f;
+                Wall(walls, "Side", new Vector3(sign * w, 0f, from), new Vector3(sign * w, 0f, z + half));
+                Wall(walls, "Leaf" + door.name, new Vector3(sign * w, 0f, z + half), new Vector3(sign * w, 0f, z - half)).gameObject.AddComponent<DoorLeaf>().door = door;
+                from = z - half;
+            }
+            Wall(walls, "Side", new Vector3(sign * w, 0f, from), new Vector3(sign * w, 0f, back));
+        }
+        Wall(walls, "Front", new Vector3(-w, 0f, front), new Vector3(w, 0f, front));
+        Wall(walls, "Back", new Vector3(-w, 0f, back), new Vector3(w, 0f, back));
+    }
+
+    // A wall 0.1 m thick and 2.2 m high on the cabin floor along the line from a to b.
+    static BoxCollider Wall(Transform walls, string name, Vector3 a, Vector3 b)
+    {
+        var go = Obj(name, walls);
+        go.transform.position = (a + b) / 2 + Vector3.up * (CabinFloor + 1.1f);
+        var box = go.AddComponent<BoxCollider>();
+        box.size = new Vector3(Mathf.Max(0.1f, Mathf.Abs(b.x - a.x)), 2.2f, Mathf.Max(0.1f, Mathf.Abs(b.z - a.z)));
+        return box;
+    }
+
     // The overwing exits the seat map names (a hatch beside their row, its aisle place and the wing slide's top), the wings
     // and one wing slide a side, named as BooleanCondition maps "LeftOverwingN" to "LeftOverwingSlide".
     static void BuildWings(Cabin cabin, OverwingExitType[] exits, Transform root, CabinOptions options, int wingDoor)
@@ -334,9 +366,10 @@ public static partial class Scenes
                 var box = At("SafePlace" + (++n), places, new Vector3(sign * 35f, 0f, cabin.front - i * length / 2), 0f).gameObject.AddComponent<BoxCollider>();
                 box.isTrigger = true; box.center = new Vector3(0f, 1f, 0f); box.size = new Vector3(4f, 2f, 4f); box.enabled = false;
             }
+        // The safe areas lie on the ground beside the plane, below its wings.
         var safe = Obj("SafeAreas", terrain).transform;
-        Redirect("SafeAreaLeft", safe, new Vector3(-45f, 1f, mid), new Vector3(60f, 4f, length + 80f));
-        Redirect("SafeAreaRight", safe, new Vector3(45f, 1f, mid), new Vector3(60f, 4f, length + 80f));
+        Redirect("SafeAreaLeft", safe, new Vector3(-45f, 0f, mid), new Vector3(60f, 4f, length + 80f));
+        Redirect("SafeAreaRight", safe, new Vector3(45f, 0f, mid), new Vector3(60f, 4f, length + 80f));
         var unsafeAreas = Obj("UnsafeAreas", terrain).transform;
         Redirect("EngineAreaLeft", unsafeAreas, new Vector3(-6f, 1.5f, mid), new Vector3(4f, 3f, 6f));
         Redirect("EngineAreaRight", unsafeAreas, new Vector3(6f, 1.5f, mid), new Vector3(4f, 3f, 6f));
@@ -428,6 +461,16 @@ public static partial class Scenes
         capsule.isTrigger = true; capsule.center = new Vector3(0f, 0.9f, 0f); capsule.radius = 0.22f; capsule.height = 1.8f;
         var body = go.AddComponent<Rigidbody>();
         body.isKinematic = true; body.useGravity = false;
+        // The others' solid body, which stops the user (the collision matrix lets it meet no one else), on a kinematic body of its own.
+        if (layer != LayerMask.NameToLayer("Player"))
+        {
+            var solid = Obj("SolidBody", go.transform);
+            solid.layer = LayerMask.NameToLayer("Ignore Raycast");
+            var shape = solid.AddComponent<CapsuleCollider>();
+            shape.center = capsule.center; shape.radius = capsule.radius; shape.height = capsule.height;
+            var own = solid.AddComponent<Rigidbody>();
+            own.isKinematic = true; own.useGravity = false;
+        }
         go.AddComponent<AudioSource>();
         go.AddComponent<LODGroup>();
         Obj("Body", go.transform).AddComponent<SkinnedMeshRenderer>().localBounds = new Bounds(new Vector3(0f, 0.9f, 0f), new Vector3(0.5f, 1.8f, 0.3f));
@@ -451,6 +494,13 @@ public static partial class Scenes
     }
 
     static Transform Bone(string name, Transform parent, Vector3 local) { var t = Obj(name, parent).transform; t.localPosition = local; return t; }
+}
+
+// An exit's leaf in the cabin wall: solid while its door is shut, out of the way once it is open.
+public class DoorLeaf : MonoBehaviour
+{
+    public Door door;
+    void Update() { GetComponent<Collider>().enabled = !door.open; }
 }
 
 // Prints, each frame, the runtime events that BehaviorManager, the behaviours and the slides enqueue on SimulationManager, and

@@ -137,6 +137,29 @@ public static partial class Scenes
         }
     }
 
+    // Strips 3 m wide just off each wing's leading and trailing edges and its tip, as high as a person from the wing's top,
+    // that note the user stepping off it (fatal before the slide). The trailing edge is left open from slideFrom to slideTo
+    // metres out from the plane's centre line, where the slide goes down.
+    public static RedirectCollider[] WingEdges(Transform zones, float halfWidth, float slideFrom = 0f, float slideTo = 0f)
+    {
+        var edges = new System.Collections.Generic.List<RedirectCollider>();
+        foreach (var side in new[] { "Left", "Right" })
+        {
+            var wing = GameObject.Find(side + "Wing").GetComponent<MeshRenderer>().bounds;
+            float sign = side == "Left" ? -1f : 1f, tip = Mathf.Abs(wing.center.x) + wing.extents.x, y = wing.max.y + 1f;
+            void Edge(string name, float from, float to, float zFrom, float zTo)
+            {
+                if (to > from) edges.Add(Zone<RedirectCollider>(side + "Wing" + name, zones, new Vector3(sign * (from + to) / 2, y, (zFrom + zTo) / 2), new Vector3(to - from, 2f, zTo - zFrom)));
+            }
+            float wall = halfWidth + 0.1f;   // the cabin wall's outer face
+            Edge("LeadingEdge", wall, tip + 3f, wing.max.z, wing.max.z + 3f);
+            Edge("Tip", tip, tip + 3f, wing.min.z, wing.max.z);
+            Edge("TrailingEdge", wall, slideTo > slideFrom ? slideFrom : tip + 3f, wing.min.z - 3f, wing.min.z);
+            Edge("TrailingEdgeOut", slideTo, tip + 3f, wing.min.z - 3f, wing.min.z);
+        }
+        return edges.ToArray();
+    }
+
     // A trigger box with T (a RedirectCollider, a CallToHeadCollider...) that notes the user inside it.
     public static T Zone<T>(string name, Transform parent, Vector3 center, Vector3 size) where T : Component
     {

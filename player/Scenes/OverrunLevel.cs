@@ -30,8 +30,7 @@ public static partial class Scenes
 
         // The wings to walk on, their edges (falling off them is fatal) and the places beside the wings where a hurt user gets up again.
         WingSurfaces();
-        level.wingColliders = new[] { -1f, 1f }.Select(sign => Zone<RedirectCollider>(sign < 0 ? "WingEdgeL" : "WingEdgeR", zones,
-            cabin.Floor(sign * (w + 10f), door3) + Vector3.up * 0.5f, new Vector3(4f, 1f, 6f))).ToArray();
+        level.wingColliders = WingEdges(zones, w, w + 1.5f, w + 3.5f);
         At("ExternalRespawnPlaceL", cabin.terrain, new Vector3(-(w + 9f), 0f, door3 - 3f), -90f);
         At("ExternalRespawnPlaceR", cabin.terrain, new Vector3(w + 9f, 0f, door3 - 3f), 90f);
 

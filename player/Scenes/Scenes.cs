@@ -31,6 +31,9 @@ public static partial class Scenes
         Engine.RegisterScene("EG04_Survivor", SurvivorLevel);
         Engine.RegisterPrefab("DBManager", DBManagerPrefab);
         RegisterDesktop();
+        // The project's layer collision matrix: "Ignore Raycast" holds the other people's solid bodies, which meet the user alone.
+        for (int layer = 0; layer < 32; layer++)
+            if (layer != LayerMask.NameToLayer("Player")) Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), layer);
     }
 
     // ---- the first scene: terms and device profile ----

@@ -46,12 +46,10 @@ public static partial class Scenes
         // The aisle beside the overwing exits: once the user is there, the clock runs on.
         Zone<CallToHeadCollider>("NearWingsCTHCollider", zones, cabin.Floor(0f, (row10 + row11) / 2) + Vector3.up, new Vector3(2 * AisleHalf, 2f, row10 - row11 + 1.2f));
 
-        // The wings to walk on and their leading and trailing edges (falling off them is fatal); where a user who fell
-        // gets up again, on the left wing facing its slide; and the engines' surroundings, unsafe on the ground.
+        // The wings to walk on and their edges (falling off them is fatal); where a user who fell gets up again, on the left
+        // wing facing its slide; and the engines' surroundings, unsafe on the ground.
         WingSurfaces();
-        level.wingColliders = new[] { -1f, 1f }.SelectMany(s => new[] { wingFront + 1.5f, wingBack - 1.5f }.Select(z =>
-            Zone<RedirectCollider>((s < 0 ? "Left" : "Right") + (z > wingFront ? "WingLeadingEdge" : "WingTrailingEdge"), zones,
-                cabin.Floor(s * (w + 6f), z) + Vector3.up * 0.5f, new Vector3(12f, 1f, 3f)))).ToArray();
+        level.wingColliders = WingEdges(zones, w);
         At("WingRespawnPlace", plane, cabin.Floor(-(w + 1.2f), row11 - 0.8f), 180f);
         At("ExternalRespawnPlace", cabin.terrain, new Vector3(-(w + 8f), 0f, wingBack + 0.5f), -90f);
         foreach (var s in new[] { -1f, 1f })

@@ -17,7 +17,8 @@ public static partial class Scenes
         var controls = user.AddComponent<BoardingTutorialUserControlsA320>();
         BlankSprites(controls);
         cabin.userCamera.GetComponent<Camera>().enabled = true;
-        // The user starts in the jet bridge, facing the door (yaw 90); its floor carries the user up to the cabin's.
+        // The user starts in the jet bridge, facing the door (yaw 90), which stands open for boarding; its floor carries the user up to the cabin's.
+        Object.DestroyImmediate(GameObject.Find("Walls/Leaf1L"));
         Place(user, cabin.Floor(-(w + 5f), door), 90f);
         var bridge = Obj("JetBridge");
         var floor = bridge.AddComponent<BoxCollider>();

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: colliders, Rigidbody (simple gravity), Physics queries, trigger and collision messages, layers. Written from the callers in src and Unity's documented behaviour.
+// Stand-in for the Unity engine: colliders, Rigidbody (simple gravity, kept out of solid colliders), Physics queries, trigger and
+// collision messages, layers and the layer collision matrix. Written from the callers in src and Unity's documented behaviour.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -339,6 +340,16 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers = true;
 
+        // The layer collision matrix, a project setting: pairs of layers whose colliders neither meet nor touch. Queries ignore it.
+        static readonly int[] ignoredLayers = new int[32];
+        internal static void ResetLayerCollisions() { Array.Clear(ignoredLayers, 0, 32); }
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
+            else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (ignoredLayers[layer1] & (1 << layer2)) != 0; }
+
         static bool HitsTriggers(QueryTriggerInteraction q) { return q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers); }
         static IEnumerable<Collider> Candidates(int layerMask, QueryTriggerInteraction q)
         {
@@ -417,9 +428,10 @@ namespace UnityEngine
         }
     }
 
-    // Each frame, before Start and Update: gravity for non-kinematic bodies, then contacts. Unity's rules: a trigger
-    // message needs a Rigidbody (kinematic or not) on one of the two; a collision message needs two solid colliders
-    // and a non-kinematic Rigidbody on one. Colliders of one Rigidbody do not meet. Messages go to each collider's
+    // Each frame, before Start and Update: gravity for non-kinematic bodies, their separation from solid colliders, then
+    // contacts. Unity's rules: a trigger message needs a Rigidbody (kinematic or not) on one of the two; a collision message
+    // needs two solid colliders and a non-kinematic Rigidbody on one. Colliders of one Rigidbody do not meet, nor do those
+    // of layers that the collision matrix keeps apart. Messages go to each collider's
     // object and to its Rigidbody's object when that differs, with the other collider (or a Collision) as argument.
     // As in Unity, no Exit is sent when a collider is disabled, deactivated or destroyed.
     internal static class PhysicsSystem
@@ -428,12 +440,12 @@ namespace UnityEngine
         sealed class Entry { public Collider c; public Bounds b; public Rigidbody rb; }
         static Dictionary<(int, int), (Collider a, Collider b, bool trigger)> contacts = new Dictionary<(int, int), (Collider, Collider, bool)>();
 
-        internal static void Register() { contacts = new Dictionary<(int, int), (Collider, Collider, bool)>(); Physics.ForgetColliders(); Engine.AddSystem(-100, Step); }
+        internal static void Register() { contacts = new Dictionary<(int, int), (Collider, Collider, bool)>(); Physics.ForgetColliders(); Physics.ResetLayerCollisions(); Engine.AddSystem(-100, Step); }
 
         static void Step()
         {
             float dt = Time.deltaTime;
-            if (dt > 0f) Gravity(dt);
+            if (dt > 0f) { Gravity(dt); Separate(); }
             var entries = Physics.Colliders()
                 .Select(c => new Entry { c = c, b = c.bounds, rb = c.attachedRigidbody }).OrderBy(e => e.b.min.x).ToList();
             var now = new Dictionary<(int, int), (Collider a, Collider b, bool trigger)>();
@@ -444,7 +456,7 @@ namespace UnityEngine
                 {
                     var f = entries[j];
                     if (e.rb == null && f.rb == null) continue;
-                    if (e.rb != null && e.rb == f.rb) continue;
+                    if ((e.rb != null && e.rb == f.rb) || Physics.GetIgnoreLayerCollision(e.c.gameObject.layer, f.c.gameObject.layer)) continue;
                     if ((e.rb != null && !e.rb.detectCollisions) || (f.rb != null && !f.rb.detectCollisions)) continue;
                     bool trigger = e.c.isTrigger || f.c.isTrigger;
                     if (!trigger && !((e.rb != null && !e.rb.isKinematic) || (f.rb != null && !f.rb.isKinematic))) continue;
@@ -470,6 +482,37 @@ namespace UnityEngine
                 if (trig) Pair(a, b, stay ? "OnTriggerStay" : "OnTriggerEnter");
                 else CollisionPair(a, b, stay ? "OnCollisionStay" : "OnCollisionEnter");
             }
+        }
+
+        // A non-kinematic body's round solid colliders (the people) are pushed out of the other solid colliders they overlap,
+        // across the contact and level, so that a body walking into a wall or a person stops there and slides along it.
+        // A contact steeper than 45 degrees is underfoot or overhead, which Gravity deals with. Against another non-kinematic
+        // body each takes half the push.
+        static void Separate()
+        {
+            var bodies = Engine.Live<Rigidbody>().Where(r => !r.isKinematic && r.detectCollisions && Object.IsAlive(r)).ToList();
+            if (bodies.Count == 0) return;
+            var solids = Physics.Colliders().Where(c => !c.isTrigger).ToList();
+            foreach (var rb in bodies)
+                foreach (var own in solids.Where(c => c.attachedRigidbody == rb).ToList())
+                {
+                    if (!own.Segment(out var p0, out var p1, out var r)) continue;
+                    foreach (var other in solids)
+                    {
+                        var orb = other.attachedRigidbody;
+                        if (orb == rb || (orb != null && !orb.detectCollisions) || Physics.GetIgnoreLayerCollision(own.gameObject.layer, other.gameObject.layer)) continue;
+                        if (!own.bounds.Intersects(other.bounds)) continue;
+                        bool round = other.Segment(out var o0, out var o1, out var ro);
+                        Vector3 s = Geo.ClosestOnSegment(other.transform.position, p0, p1), q = s;
+                        for (int i = 0; i < 6; i++) { q = round ? Geo.ClosestOnSegment(s, o0, o1) : other.Closest(s); s = Geo.ClosestOnSegment(q, p0, p1); }
+                        Vector3 d = s - q;
+                        float dist = d.magnitude, depth = r + (round ? ro : 0f) - dist;
+                        if (depth <= 0f || dist < 1e-6f || Mathf.Abs(d.y) > 0.7071f * dist) continue;
+                        Vector3 push = new Vector3(d.x, 0f, d.z) * (depth / dist) * (orb != null && !orb.isKinematic ? 0.5f : 1f);
+                        rb.transform.position += push;
+                        p0 += push; p1 += push;
+                    }
+                }
         }
 
         static (int, int) Key(Collider a, Collider b)
