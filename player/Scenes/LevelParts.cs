@@ -3,6 +3,7 @@
 // look sticks, behaviour buttons, pause menu, fade, game-over message, blood, subtitles), "2DSoundEvent" and the camera shake.
 // A level builds the cabin (Aircraft.cs BuildCabin), then EvacuationLevel<itsManager>(cabin, scenario), then its own objects.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -142,7 +143,7 @@ public static partial class Scenes
     // metres out from the plane's centre line, where the slide goes down.
     public static RedirectCollider[] WingEdges(Transform zones, float halfWidth, float slideFrom = 0f, float slideTo = 0f)
     {
-        var edges = new System.Collections.Generic.List<RedirectCollider>();
+        var edges = new List<RedirectCollider>();
         foreach (var side in new[] { "Left", "Right" })
         {
             var wing = GameObject.Find(side + "Wing").GetComponent<MeshRenderer>().bounds;

@@ -323,12 +323,17 @@ namespace UnityEngine
             bool ra = a.Segment(out var a0, out var a1, out var ar), rb = b.Segment(out var b0, out var b1, out var br);
             if (ra && rb) return SegmentSegmentSqr(a0, a1, b0, b1) <= (ar + br) * (ar + br);
             if (!ra && !rb) return true;
-            var box = ra ? b : a;
-            Vector3 p0 = ra ? a0 : b0, p1 = ra ? a1 : b1;
             float r = ra ? ar : br;
-            Vector3 s = ClosestOnSegment(box.transform.position, p0, p1), q = s;
-            for (int i = 0; i < 6; i++) { q = box.Closest(s); s = ClosestOnSegment(q, p0, p1); }
+            Nearest(ra ? a0 : b0, ra ? a1 : b1, ra ? b : a, out var s, out var q);
             return (q - s).sqrMagnitude <= r * r;
+        }
+        // Nearest points, by alternating projections, of a segment (s, on it) and another collider's core (q: on its
+        // segment for a round shape, in the box for a box).
+        internal static void Nearest(Vector3 p0, Vector3 p1, Collider other, out Vector3 s, out Vector3 q)
+        {
+            bool round = other.Segment(out var o0, out var o1, out _);
+            s = ClosestOnSegment(other.transform.position, p0, p1); q = s;
+            for (int i = 0; i < 6; i++) { q = round ? ClosestOnSegment(s, o0, o1) : other.Closest(s); s = ClosestOnSegment(q, p0, p1); }
         }
     }
 
@@ -431,8 +436,8 @@ namespace UnityEngine
     // Each frame, before Start and Update: gravity for non-kinematic bodies, their separation from solid colliders, then
     // contacts. Unity's rules: a trigger message needs a Rigidbody (kinematic or not) on one of the two; a collision message
     // needs two solid colliders and a non-kinematic Rigidbody on one. Colliders of one Rigidbody do not meet, nor do those
-    // of layers that the collision matrix keeps apart. Messages go to each collider's
-    // object and to its Rigidbody's object when that differs, with the other collider (or a Collision) as argument.
+    // of layers that the collision matrix keeps apart. Messages go to each collider's object and to its Rigidbody's object
+    // when that differs, with the other collider (or a Collision) as argument.
     // As in Unity, no Exit is sent when a collider is disabled, deactivated or destroyed.
     internal static class PhysicsSystem
     {
@@ -502,11 +507,10 @@ namespace UnityEngine
                         var orb = other.attachedRigidbody;
                         if (orb == rb || (orb != null && !orb.detectCollisions) || Physics.GetIgnoreLayerCollision(own.gameObject.layer, other.gameObject.layer)) continue;
                         if (!own.bounds.Intersects(other.bounds)) continue;
-                        bool round = other.Segment(out var o0, out var o1, out var ro);
-                        Vector3 s = Geo.ClosestOnSegment(other.transform.position, p0, p1), q = s;
-                        for (int i = 0; i < 6; i++) { q = round ? Geo.ClosestOnSegment(s, o0, o1) : other.Closest(s); s = Geo.ClosestOnSegment(q, p0, p1); }
+                        other.Segment(out _, out _, out var ro);
+                        Geo.Nearest(p0, p1, other, out var s, out var q);
                         Vector3 d = s - q;
-                        float dist = d.magnitude, depth = r + (round ? ro : 0f) - dist;
+                        float dist = d.magnitude, depth = r + ro - dist;
                         if (depth <= 0f || dist < 1e-6f || Mathf.Abs(d.y) > 0.7071f * dist) continue;
                         Vector3 push = new Vector3(d.x, 0f, d.z) * (depth / dist) * (orb != null && !orb.isKinematic ? 0.5f : 1f);
                         rb.transform.position += push;
