@@ -70,11 +70,14 @@ public class Level3Tests
             Assert.True(Clock() >= 140);
             Turn(run, 270f);
             Walk(run, () => Offered("JumpAndSlide"), 3);
+            // Holding on at the open exit leaves the user at its sill, inside and still offered the jump.
+            Walk(run, () => false, 3);
+            Assert.True(User.transform.position.x > GameObject.Find("4L").transform.position.x && Offered("JumpAndSlide"));
             run.Do(BehaviorButton + "7");
             Play(() => User.chosenExit == "4L" && User.currentLeafBehavior.Name == "Idle", 10);
             Walk(run, () => run.Scene == "EG_Debriefing_Mobile");
             Assert.Equal(("EG_Debriefing_Mobile", "Gold", true, "Gold"), (run.Scene, Logger.currentBadge, Logger.isCompleted, PlayerPrefs.GetString("LV3BestScoreWings")));
-            string session = StarterTests.Records(run).Last(r => r.Contains("\"type\":\"EGSession\""));
+            string session = Session(run);
             foreach (var part in new[] { "GroundCollision", "\"Errors\":[]", "FastenSeatBelt", "WarnLuggager\",\"BehaviorTarget\":\"LuggagerL", "JumpAndSlide\",\"BehaviorTarget\":\"4L" })
                 Assert.Contains(part, session);
         }

@@ -278,7 +278,7 @@ public static partial class Scenes
         return slide;
     }
 
-    // The cabin's sides and ends beside the floor, solid on the Default layer; at each exit a leaf that stands while its door is shut.
+    // The cabin's sides and ends beside the floor, solid on the Default layer; at each exit a leaf (DoorLeaf).
     static void BuildWalls(Cabin cabin, Transform body)
     {
         var walls = Obj("Walls", body).transform;
@@ -496,11 +496,16 @@ public static partial class Scenes
     static Transform Bone(string name, Transform parent, Vector3 local) { var t = Obj(name, parent).transform; t.localPosition = local; return t; }
 }
 
-// An exit's leaf in the cabin wall: solid while its door is shut, out of the way once it is open.
+// An exit's leaf in the cabin wall: solid while its door is shut; once it is open, a trigger on the Exit layer in the opening,
+// which the user's movement rays stop at, so that a walking user stays at the sill within reach of the exit's behaviour.
 public class DoorLeaf : MonoBehaviour
 {
     public Door door;
-    void Update() { GetComponent<Collider>().enabled = !door.open; }
+    void Update()
+    {
+        GetComponent<Collider>().isTrigger = door.open;
+        gameObject.layer = LayerMask.NameToLayer(door.open ? "Exit" : "Default");
+    }
 }
 
 // Prints, each frame, the runtime events that BehaviorManager, the behaviours and the slides enqueue on SimulationManager, and
