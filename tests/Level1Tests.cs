@@ -77,7 +77,9 @@ public class Level1Tests
         string session = Session(run);
         foreach (var part in new[] { "RunwayOverrun", "\"Errors\":[]", "FastenSeatBelt", "Brace", "StandUp", "JumpAndSlide\",\"BehaviorTarget\":\"3L", "PlaySeconds" })
             Assert.Contains(part, session);
-        Assert.True(run.Output.FindLastIndex(l => l.StartsWith("WWW POST")) > run.Output.FindIndex(l => l.StartsWith("[scene] EG01")));
+        bool Posted() => run.Output.FindLastIndex(l => l.StartsWith("WWW POST")) > run.Output.FindIndex(l => l.StartsWith("[scene] EG01"));
+        run.Until(Posted);
+        Assert.True(Posted());
         Assert.Equal("EG_Debriefing_Mobile", run.Scene);
         run.Do("wait 3.5");
         Assert.Equal(new long[] { Logger.timeScore * 1000L }, PlayGamesPlatform.Instance.ReportedScores["LV1_TIME_LEADERBOARD_ID"]);

@@ -114,7 +114,7 @@ public class Level4Tests
             run.Do("axis Vertical 0");
             Assert.Equal(("Gold", true, 4, "CrashLanding"), (Logger.currentBadge, Logger.isCompleted, Logger.levelNum, Logger.levelName));
             Assert.Empty(Logger.eventList.Where(e => e is EvacGameFatalErrorLogEvent || e is EvacGameNonFatalErrorLogEventType));
-            string session = StarterTests.Records(run).Last(r => r.Contains("\"type\":\"EGSession\""));
+            string session = Session(run);
             foreach (var part in new[] { "CrashLanding", "\"Errors\":[]", "TakeAndWearOxygenMask", "FastenSeatBelt", "Brace", "OpenDoorAndExitOnWings\",\"BehaviorTarget\":\"LeftOverwing2", "JumpAndSlide" })
                 Assert.Contains(part, session);
             Assert.Equal("Gold", PlayerPrefs.GetString("LV4BestScoreWings"));

@@ -11,7 +11,13 @@ public static class Level
     public static UserPassenger User => Scenes.Find<UserPassenger>();
     public static EvacGameLogger Logger => EvacGameLogger.loggerInstance;
     public static EvacGameErrorManager.FatalErrorCause[] Fatals => Logger.eventList.OfType<EvacGameFatalErrorLogEvent>().Select(e => e.errorCause).ToArray();
-    public static string Session(GameRun run) => StarterTests.Records(run).Last(r => r.Contains("\"type\":\"EGSession\""));
+    // The last session record, once DBManager's thread has written the run's nth.
+    public static string Session(GameRun run, int nth = 1)
+    {
+        string[] Sessions() => StarterTests.Records(run).Where(r => r.Contains("\"type\":\"EGSession\"")).ToArray();
+        run.Until(() => Sessions().Length >= nth);
+        return Sessions().Last();
+    }
 
     // Seconds on the scenario's clock since its start.
     public static double Clock()

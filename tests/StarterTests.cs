@@ -44,6 +44,7 @@ public class StarterTests
         run.Start("EG_Starter_Mobile");
         run.Do("wait 1");
         Assert.Null(GameObject.Find("StarterGUI"));
+        GameRun.Settle();
         Assert.Single(Records(run));
         Assert.Equal("EG_Test", run.Scene);
     }

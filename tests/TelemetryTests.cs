@@ -42,6 +42,7 @@ public class TelemetryTests
         run.Until(() => server.Records.Contains(id));
         Assert.Contains("\"type\":\"DeviceProfile\"", server.Records);
         Assert.Contains(id, server.Records);
+        run.Until(() => File.ReadAllLines(run.LogFile).Length == 0);
         Assert.Empty(File.ReadAllLines(run.LogFile));
 
         using var client = new HttpClient();

@@ -39,8 +39,9 @@ public sealed class GameRun : IDisposable
     public string Scene => Engine.ActiveScene;
     public string LogFile => Path.Combine(DataDir, "logData.db");
 
-    // A game start is a new process on a device; here they share one, so the last run's file and upload work ends first.
-    static void Settle()
+    // Runs frames until DBManager's file and upload work has ended. A game start is a new process on a device; here they
+    // share one, so the last run's work ends first.
+    public static void Settle()
     {
         var semaphore = (System.Threading.Semaphore)typeof(DBManager).GetField("semaphore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
         for (int i = 0, quiet = 0; i < 600 && semaphore != null && quiet < 10; i++)

@@ -71,7 +71,7 @@ public class TutorialTests
         Assert.Equal(new[] { "PutLuggage", "SideStep Right", "SideStep Right", "SitDown", "FastenSeatBelt" },
             Logger.eventList.OfType<EvacGameActionLogEvent>().Select(e => (e.behaviorName + " " + e.behaviorTarget).Trim()));
         Assert.Equal(("Gold", (int)Logger.playSeconds, true), (PlayerPrefs.GetString("LV0BestScoreWings"), PlayerPrefs.GetInt("LV0BestTimeScore"), Logger.isCompleted));
-        string session = StarterTests.Records(run).Last(r => r.Contains("\"type\":\"EGSession\""));
+        string session = Level.Session(run);
         Assert.Contains("\"Level\":\"Tutorial\"", session);
         Assert.Contains("\"BehaviorName\":\"SitDown\"", session);
         Assert.True(PlayGamesPlatform.Instance.AchievementProgress.ContainsKey("FIRST_LEVEL_COMPLETED_ACHIEVEMENT_ID"));
@@ -82,7 +82,7 @@ public class TutorialTests
         StartTutorial(run, false);
         run.Do("click Canvas/PausePanel/PauseButton", "click Canvas/PausePanel/PauseMenu/Exit", "wait 2");
         Assert.Equal(("EG_Menu_Mobile", false), (run.Scene, Logger.isCompleted));
-        Assert.Contains("\"Score\":-1", StarterTests.Records(run).Last(r => r.Contains("\"type\":\"EGSession\"")));
+        Assert.Contains("\"Score\":-1", Level.Session(run, 2));
         Assert.Equal("Gold", PlayerPrefs.GetString("LV0BestScoreWings"));
     }
 }
