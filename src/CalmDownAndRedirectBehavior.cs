@@ -95,6 +95,7 @@ public class CalmDownAndRedirectBehavior : ElevaidBehavior
 
     public override void SafelyDestroy()
     {
+        myCharacter.lookAtUser = false;
         animator.SetBool("EGORedirect", false);
         animator.SetBool("EGOCalmDown", false);
         myAudioSource.loop = false;

@@ -103,7 +103,7 @@ public class CheckDoorBlockedByCartsBehavior : ElevaidBehavior
     override public void SafelyDestroy()
     {
         animator.enabled = true;
-        animator.SetBool("BlockedExit", false);
+        animator.SetBool("EGOPointOppositeExit", false);
         myAudioSource.Stop();
         // The obstacle radius is set to 0.2, not to the value before Start.
         obstacle.radius = 0.2f;

@@ -80,7 +80,7 @@ public class DBManager : MonoBehaviour
 		semaphore.WaitOne();
         try
         {
-            StreamWriter writer = new StreamWriter(fileName, false);
+            StreamWriter writer = new StreamWriter(fileName, true);
             writer.Dispose();
 			semaphore.Release();
         } catch (Exception e)
@@ -96,7 +96,7 @@ public class DBManager : MonoBehaviour
         try
         {
             FileInfo f = new FileInfo(fileName);
-            if (f.Length <= sizeLimit)
+            if (!f.Exists || f.Length <= sizeLimit)
             {
                 StreamWriter writer = new StreamWriter(fileName, true);
                 string encryptedData = Encrypt(toSave, key);
@@ -107,6 +107,10 @@ public class DBManager : MonoBehaviour
         } catch (Exception e)
         {
             semaphore.Release();
+            lock (DoOnMainThread.ExecuteOnMainThread)
+            {
+                DoOnMainThread.ExecuteOnMainThread.Enqueue(() => insertDataPP(toSave));
+            }
         }
     }
 
@@ -149,10 +153,13 @@ public class DBManager : MonoBehaviour
     {
         if (e.Error == null && !e.Cancelled)
         {
-            DoOnMainThread.ExecuteOnMainThread.Enqueue(() =>
+            lock (DoOnMainThread.ExecuteOnMainThread)
             {
-                StartCoroutine(sendDataRoutine());
-            });
+                DoOnMainThread.ExecuteOnMainThread.Enqueue(() =>
+                {
+                    StartCoroutine(sendDataRoutine());
+                });
+            }
         } else
         {
             semaphore.Release();

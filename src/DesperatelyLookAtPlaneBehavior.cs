@@ -58,9 +58,10 @@ public class DesperatelyLookAtPlaneBehavior : ElevaidBehavior
 
     void RotateAndCry()
     {
-        // Vector3.Angle is unsigned, 0..180, so the negative checks never hold and the in-place
-        // Rotate always turns the same way.
-        float angle = Vector3.Angle(transform.forward, plane.position - transform.position);
+        // Vector3.Angle is unsigned, 0..180; the sign of the cross product's y turns it toward the
+        // plane, negative to the left.
+        float angle = Vector3.Angle(transform.forward, plane.position - transform.position) *
+            Mathf.Sign(Vector3.Cross(transform.forward, plane.position - transform.position).y);
         if (angle > 40.0f || angle < -40.0f)
         {
             myAnimator.SetFloat("Direction", angle);

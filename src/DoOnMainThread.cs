@@ -7,10 +7,13 @@ public class DoOnMainThread : MonoBehaviour
 
     public virtual void Update()
     {
-        while (ExecuteOnMainThread.Count > 0)
+        lock (ExecuteOnMainThread)
         {
+            while (ExecuteOnMainThread.Count > 0)
+            {
 
-            ExecuteOnMainThread.Dequeue().Invoke();
+                ExecuteOnMainThread.Dequeue().Invoke();
+            }
         }
     }
 }

@@ -91,10 +91,12 @@ public class EnterFLDoorBehavior : ElevaidBehavior
 
     override public void SafelyDestroy()
     {
-        // Gives back the player's input only if completion has not already done so; the door stays
-        // taken when stopped early.
+        // Gives back the player's input only if completion has not already done so; a door taken
+        // by this person and not yet freed is freed.
         if (!completed && myPerson is UserPassenger && myUserControls.enabled)
             myUserControls.EnableInteraction();
+        if (!completed && (isRotating || completeAfterMoving))
+            door.free = true;
         base.SafelyDestroy();
     }
 }

@@ -115,7 +115,7 @@ public class EvacGameDebriefingMobile : MonoBehaviour
 		this.transform.Find("ErrorDebriefing/Base/Scroll/Viewport/Content/ErrorMultiplierText").GetComponent<Text>().text = errorMultipliers;
 		this.transform.Find("ErrorDebriefing/Base/Scroll/Viewport/Content/ErrorPenaltyText").GetComponent<Text>().text = errorPenalties;
 		// Get medals.
-		UnityEngine.Object[] allMedals = Resources.LoadAll("Medals");
+		UnityEngine.Object[] allMedals = Resources.LoadAll("Medals", typeof(Sprite));
 		// Set the badge icon.
 		this.transform.Find("ScoreDebriefing/Base/Trophy").GetComponent<Image>().sprite = (Sprite)Array.Find(allMedals, x => x.name == EvacGameLogger.loggerInstance.currentBadge + "Medal");
 		// Set the time scores.

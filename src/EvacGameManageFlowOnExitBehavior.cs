@@ -11,7 +11,8 @@ public class EvacGameManageFlowOnExitBehavior : ElevaidBehavior
     private Transform user;
     private float timeFromStart;
 
-    private Transform initialTransform;
+    private Vector3 initialPosition;
+    private Quaternion initialRotation;
     private Transform crewPlaceTransform;
     private Transform crewHandleTransform;
 
@@ -20,6 +21,7 @@ public class EvacGameManageFlowOnExitBehavior : ElevaidBehavior
     private Person myPerson;
 
     private string mySubtitle;
+    private bool repeatClip;
 
     // Use this for initialization
     private void Start()
@@ -33,15 +35,17 @@ public class EvacGameManageFlowOnExitBehavior : ElevaidBehavior
 
         timeFromStart = 0f;
 
-        initialTransform = transform;
+        initialPosition = transform.position;
+        initialRotation = transform.rotation;
         crewPlaceTransform = GameObject.Find(this.target).transform.FindChild("CrewPlace");
         crewHandleTransform = crewPlaceTransform.FindChild("CrewHandle");
 
         myAudioSource = GetComponent<AudioSource>();
         myAudioSource.clip = null;
-        // Loop is only a flag here; Update replays the clip itself so the subtitle repeats with
-        // each play.
-        myAudioSource.loop = true;
+        // The source itself does not loop; Update replays the clip while repeatClip is set, so the
+        // subtitle repeats with each play.
+        myAudioSource.loop = false;
+        repeatClip = true;
         myAudioSource.pitch = 1;
         myAudioSource.minDistance = 3.5f;
 
@@ -67,11 +71,9 @@ public class EvacGameManageFlowOnExitBehavior : ElevaidBehavior
         }
         else
         {
-            // initialTransform is this same transform, not a copy, so each frame blends from the
-            // current position toward the crew place; the motion eases in rather than running
-            // linearly.
-            transform.position = Vector3.Lerp(initialTransform.position, crewPlaceTransform.position, timeFromStart);
-            transform.rotation = Quaternion.Lerp(initialTransform.rotation, crewPlaceTransform.rotation, timeFromStart);
+            // Moves linearly from the pose at start to the crew place within the first second.
+            transform.position = Vector3.Lerp(initialPosition, crewPlaceTransform.position, timeFromStart);
+            transform.rotation = Quaternion.Lerp(initialRotation, crewPlaceTransform.rotation, timeFromStart);
             timeFromStart += Time.deltaTime;
             locomotion.Do(0f, 0f);
         }
@@ -79,7 +81,7 @@ public class EvacGameManageFlowOnExitBehavior : ElevaidBehavior
         // Restarts the looping clip whenever it has ended, and shows the subtitle again with each
         // restart.
         if (!myAudioSource.isPlaying && myAudioSource.clip != null &&
-            myAudioSource.loop)
+            repeatClip)
         {
             myAudioSource.Play();
             if (mySubtitle != null && mySubtitle != string.Empty &&
@@ -99,12 +101,12 @@ public class EvacGameManageFlowOnExitBehavior : ElevaidBehavior
         // An empty path only ends looping; the current clip finishes and is then not restarted.
         if (clipPath.Equals(string.Empty))
         {
-            myAudioSource.loop = false;
+            repeatClip = false;
         }
         else
         {
             myAudioSource.clip = Resources.Load(clipPath) as AudioClip;
-            myAudioSource.loop = true;
+            repeatClip = true;
             this.mySubtitle = subtitle;
         }
     }

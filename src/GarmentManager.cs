@@ -218,7 +218,7 @@ public class GarmentManager : MonoBehaviour
 	
 		// These colours have no saturation range, so the quadrant balancing is skipped and their
 		// quadrant counter is left alone.
-		if (baseColor == BaseColor.Black || baseColor == BaseColor.White) {
+		if (baseColor == BaseColor.Black || baseColor == BaseColor.Grey || baseColor == BaseColor.White) {
 			garmentColor.s = Random.Range (baseColorSMins [(int)baseColor], baseColorSMaxs [(int)baseColor]);
 			garmentColor.b = Random.Range (baseColorBMins [(int)baseColor], baseColorBMaxs [(int)baseColor]);
 		} else {

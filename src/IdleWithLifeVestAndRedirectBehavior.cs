@@ -43,6 +43,9 @@ public class IdleWithLifeVestAndRedirectBehavior : ElevaidBehavior
         // Collider narrowed while idling; SafelyDestroy restores it.
         myCapsuleCollider.radius = 0.4f;
 
+        // Without a redirect object the person keeps its own place and facing.
+        rPos = this.transform.position;
+        rRot = this.transform.rotation;
         GameObject redirectGO = GameObject.Find("RedirectCollider" + this.target);
         if (redirectGO)
         {
@@ -109,6 +112,7 @@ public class IdleWithLifeVestAndRedirectBehavior : ElevaidBehavior
     public override void SafelyDestroy()
     {
         myCapsuleCollider.radius = originalCapsuleRadius;
+        myCharacter.lookAtUser = false;
         animator.SetBool("IdleWithLifeVest", false);
         animator.SetBool("EGORedirect", false);
         base.SafelyDestroy();

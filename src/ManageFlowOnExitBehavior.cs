@@ -11,7 +11,8 @@ public class ManageFlowOnExitBehavior : ElevaidBehavior
     private Transform user;
     private float timeFromStart;
 
-    private Transform initialTransform;
+    private Vector3 initialPosition;
+    private Quaternion initialRotation;
     private Transform crewPlaceTransform;
     private Transform crewHandleTransform;
 
@@ -32,7 +33,8 @@ public class ManageFlowOnExitBehavior : ElevaidBehavior
 
         timeFromStart = 0f;
 
-        initialTransform = transform;
+        initialPosition = transform.position;
+        initialRotation = transform.rotation;
         crewPlaceTransform = GameObject.Find(this.target).transform.FindChild("CrewPlace");
         crewHandleTransform = crewPlaceTransform.FindChild("CrewHandle");
 
@@ -65,8 +67,8 @@ public class ManageFlowOnExitBehavior : ElevaidBehavior
         }
         else
         {
-            transform.position = Vector3.Lerp(initialTransform.position, crewPlaceTransform.position, timeFromStart);
-            transform.rotation = Quaternion.Lerp(initialTransform.rotation, crewPlaceTransform.rotation, timeFromStart);
+            transform.position = Vector3.Lerp(initialPosition, crewPlaceTransform.position, timeFromStart);
+            transform.rotation = Quaternion.Lerp(initialRotation, crewPlaceTransform.rotation, timeFromStart);
             timeFromStart += Time.deltaTime;
             locomotion.Do(0f, 0f);
         }

@@ -290,7 +290,7 @@ public class MobileMenuManager : MonoBehaviour
                                 levelButton.Find("Unlocked/Label_Trophy").gameObject.SetActive(true);
                                 levelButton.Find("Unlocked/Label_Score").gameObject.SetActive(true);
                                 levelButton.Find("Unlocked/Badge").gameObject.SetActive(true);
-                                UnityEngine.Object[] medals = Resources.LoadAll("Medals");
+                                UnityEngine.Object[] medals = Resources.LoadAll("Medals", typeof(Sprite));
                                 // The medal sprite is looked up by name, wings value plus "Medal".
                                 // If no asset has that name, the badge gets a null sprite.
                                 levelButton.Find("Unlocked/Badge").GetComponent<Image>().sprite = (Sprite)Array.Find(medals, x => x.name == bestScoreWing + "Medal");

@@ -21,7 +21,6 @@ public class MobileUIEnabler : MonoBehaviour {
 		this.image = GetComponent<Image>();
 		this.userControls = GameObject.Find("MaleUser").GetComponent<UserControls>();
 		this.fadePanel = GameObject.Find("FadePanel").GetComponent<Image>();
-		this.forceDisable = false;
 		// Starts as enabled so the first Update can hide the control if the conditions do not hold
 		// yet.
 		this.isEnabled = true;

@@ -445,13 +445,13 @@ public class MoveOnAisleBehavior : ElevaidBehavior
                 (crewMember.currentLeafBehavior.Name == "OpenFloorLevelDoor" && crewMember.GetComponent<OpenFloorLevelDoorBehavior>().target.Equals(this.target))
                 )
             {
-                // Crew in these states block only when they are nearer this person's destination.
-                // The first match decides the result for all crew.
+                // Crew in these states block only when they are nearer this person's destination;
+                // the others are still checked.
                 if(Utils.FloorDistance(crewMember.transform.position, currentDestination.position) < Utils.FloorDistance(this.transform.position, currentDestination.position))
                 {
                     return true;
                 }
-                return false;
+                continue;
             }
             
             if (crewMember.currentLeafBehavior.Name == "ManageFlowOnExit")

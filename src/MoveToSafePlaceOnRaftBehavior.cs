@@ -14,6 +14,7 @@ public class MoveToSafePlaceOnRaftBehavior : ElevaidBehavior {
     private bool isUser;
     public Vector3 destinationSeatPosition;
     public float speed;
+    private bool braking;
 
     // Use this for initialization
 	void Start ()
@@ -64,8 +65,10 @@ public class MoveToSafePlaceOnRaftBehavior : ElevaidBehavior {
                 animator.enabled = false;
             else
                 animator.enabled = true;
-            // Keep a walking or running speed
-            speed = Mathf.Max(speed, 0.5f);
+            // Keep a walking or running speed, unless braking behind someone ahead in the queue
+            if (!braking)
+                speed = Mathf.Max(speed, 0.5f);
+            braking = false;
             speed += 1.5f * Time.deltaTime;
             speed = Mathf.Min(speed, 2.0f);
             if ((destinationSeatPosition - transform.position).magnitude < 0.75f)
@@ -85,9 +88,10 @@ public class MoveToSafePlaceOnRaftBehavior : ElevaidBehavior {
         NavMeshObstacle navMeshObstacle = other.GetComponent<NavMeshObstacle>();
         // Brakes only while an enabled obstacle is nearer to the seat on the floor than this
         // person, that is, someone ahead in the queue; speed never goes below 0.
-        if (speed > 0.0f && navMeshObstacle && navMeshObstacle.enabled && Utils.FloorDistance(other.transform.position, destinationSeatPosition) < Utils.FloorDistance(transform.position, destinationSeatPosition))
+        if (navMeshObstacle && navMeshObstacle.enabled && Utils.FloorDistance(other.transform.position, destinationSeatPosition) < Utils.FloorDistance(transform.position, destinationSeatPosition))
         {
             speed = Mathf.Max(0.0f, speed - 3.0f * Time.deltaTime);
+            braking = true;
         }
     }
 

@@ -142,12 +142,10 @@ public class MoveToSafePlaceOnWingsBehavior : ElevaidBehavior {
         if (navMeshObstacle && navMeshObstacle.enabled)
         {
             // Queuing behind an obstacle slows to about 0.5 and grows stoppingDistance by its own
-            // size per second, so arrival can be declared short of the goal.
+            // size per second, capped at 1.0, so arrival can be declared short of the goal.
             if (agent.speed > 0.5f)
                 agent.speed -= 3.0f * Time.deltaTime;
-            // This growth has no cap here, so a long stay behind others keeps stretching
-            // stoppingDistance.
-            agent.stoppingDistance += agent.stoppingDistance * Time.deltaTime;
+            agent.stoppingDistance = Mathf.Min(agent.stoppingDistance + agent.stoppingDistance * Time.deltaTime, 1.0f);
         }
     }
 

@@ -1202,7 +1202,7 @@ public class SMFor777Incursion : SimulationManagerForEvacGame
                         // the luggage trap. Door 4 raises it to minute 30.
                         if (currentMaxTime.Minute == 2)
                         {
-                            if (currentTime.Subtract(new TimeSpan(0, 0, 7)).Subtract(spawnTime).TotalSeconds < 0)
+                            if (currentTime.Subtract(new TimeSpan(0, 0, 7)).Subtract(spawnTime).TotalSeconds >= 0)
                             {
                                 currentTime = currentTime.Subtract(new TimeSpan(0, 0, 7));
                             }

@@ -339,7 +339,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
                                 p.SetTrackBehavior(c);
                             }
                         } else if (!p.mainBehavior.behaviorName.Contains("KO") && p.initialSeat.row > 20) {
-                            if (p.initialSeat.column == SeatColumnType.B || p.initialSeat.column == SeatColumnType.C) {
+                            if (p.initialSeat.column == SeatColumnType.A || p.initialSeat.column == SeatColumnType.B || p.initialSeat.column == SeatColumnType.C) {
                                 c = new PersonBehaviorType();
                                 c.Name = "ExitPlane_StopAtExit";
                                 if (leftOverwingCount < 3) {
@@ -349,7 +349,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
                                     c.Target = "LeftOverwing2";
                                 }
                                 p.SetTrackBehavior(c);
-                            } else if (p.initialSeat.column == SeatColumnType.D || p.initialSeat.column == SeatColumnType.E) {
+                            } else if (p.initialSeat.column == SeatColumnType.D || p.initialSeat.column == SeatColumnType.E || p.initialSeat.column == SeatColumnType.F) {
                                 c = new PersonBehaviorType();
                                 c.Name = "ExitPlane_StopAtExit";
                                 if (rightOverwingCount < 3) {
@@ -380,9 +380,8 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
 				go1.GetComponent<CapsuleCollider>().isTrigger = true;
             }
 
-            // Opening door 2R after ditching is fatal. The flag is cleared on any frame where the
-            // condition is false, so it only stops repeat calls while the player stays in that
-            // behavior.
+            // Opening door 2R after ditching is fatal, once while the player stays in that behavior;
+            // the flag is cleared when the player leaves the door-opening behavior.
             if (userPassenger.currentLeafBehavior.Name.Equals("OpenFloorLevelDoor")
                 && userPassenger.currentLeafBehavior.Target.Equals("2R")
                 && !openedWrongExitTriggered) {
@@ -395,7 +394,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
                 nearbyPassenger.GetComponent<CheckDoorBlockedByCartsBehavior>().noPlay = true;
                 gameOverManager.openedDoor = GameObject.Find(userPassenger.currentLeafBehavior.Target).GetComponent<Door>();
                 gameOverManager.GameOver(EvacGameErrorManager.FatalErrorCause.WaterDoor);
-            } else {
+            } else if (!userPassenger.currentLeafBehavior.Name.Equals("OpenFloorLevelDoor")) {
                 openedWrongExitTriggered = false;
             }
 

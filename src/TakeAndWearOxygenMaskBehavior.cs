@@ -37,7 +37,8 @@ public class TakeAndWearOxygenMaskBehavior : ElevaidBehavior {
 			}
 		}
 		foreach(MaskDistancePair item in maskDistOrder.OrderBy(pair => pair.distance).ToArray()) {
-			if(item.mask.free) {
+			// Crew wear no mask, so they take none from the passengers.
+			if(item.mask.free && !(myPerson is CrewMember)) {
 				myOxygenMask = item.mask;
 				// The mask is marked taken at once, so other characters starting this frame choose
 				// a different one.
@@ -48,9 +49,8 @@ public class TakeAndWearOxygenMaskBehavior : ElevaidBehavior {
 		if(myOxygenMask) {
 			maskTransform = myOxygenMask.transform.Find("OxygenMask/Mask");
 		} else {
-			// With no free mask nearby the behaviour is complete at once. A passenger still plays
-			// the animation because Update does not check completed, and LateUpdate would then
-			// have no mask to move.
+			// With no free mask nearby the behaviour is complete at once, and Update plays no
+			// animation.
 			completed = true;
 		}
 
@@ -75,6 +75,9 @@ public class TakeAndWearOxygenMaskBehavior : ElevaidBehavior {
 	}
 
 	void Update () {
+		if(completed) {
+			return;
+		}
 		AnimatorStateInfo state = myAnimator.GetCurrentAnimatorStateInfo(0);
 		if(state.IsName("TakeMask_PRE")) {
 			if(state.normalizedTime > 0.55f) {

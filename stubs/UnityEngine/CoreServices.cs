@@ -108,7 +108,10 @@ namespace UnityEngine
             string dir = Path.Combine(Root, path);
             if (!Directory.Exists(dir)) return new Object[0];
             return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => FromFile(f, type)).Where(a => a != null).ToArray();
+                // An image imported as a sprite holds two assets: an untyped load gets its texture, then its sprite.
+                .SelectMany(f => type == typeof(Object) && imageExt.Contains(Path.GetExtension(f).ToLowerInvariant())
+                    ? new[] { FromFile(f, typeof(Texture2D)), FromFile(f, typeof(Sprite)) } : new[] { FromFile(f, type) })
+                .Where(a => a != null).ToArray();
         }
 
         static Object FromFile(string file, Type type)
