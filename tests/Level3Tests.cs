@@ -23,6 +23,7 @@ public class Level3Tests
     static GameRun Start()
     {
         var run = new GameRun("EG_Menu_Mobile");
+        PlayerPrefs.SetInt("UseSubtitles", 1);
         FromMenu(run, 3, "EG03_AFatalEncounter");
         return run;
     }
@@ -68,6 +69,9 @@ public class Level3Tests
             Play(() => !luggager.hasLuggage, 5);
             Walk(run, () => User.transform.position.z < GameObject.Find("4L").transform.position.z);
             Assert.True(Clock() >= 140);
+            // The crew at 4L keep calling: each time their clip (a blank 1 s) ends it plays again and shows its subtitle again,
+            // so their call came back after the warning's subtitle.
+            Assert.True(run.Output.Count(l => l.StartsWith("[text] Canvas/SubtitleText = \"Come here! Use this exit!")) > 1);
             Turn(run, 270f);
             Walk(run, () => Offered("JumpAndSlide"), 3);
             // Holding on at the open exit leaves the user at its sill, inside and still offered the jump.
@@ -114,6 +118,17 @@ public class Level3Tests
             Tip("When there is debris behind a door,\ndo not open it");
             Assert.Equal((false, false), (scrap.GetBool("Scrap"), GameObject.Find("3L").GetComponent<Door>().open));
             Assert.True(Vector3.Distance(User.transform.position, GameObject.Find("3L/InsideRespawnPlace").transform.position) < 0.1f);
+            // Behind door 3 past the luggage trap (the clock on to 105 s and capped at 140 s), then forward again into the fire
+            // in the aisle between doors 2 and 3: the clock goes back 7 s, not to 95 s (the earliest an aisle rewind may go).
+            Turn(run, 180f);
+            Walk(run, () => User.transform.position.z < GameObject.Find("LuggageTrapCollider").transform.position.z);
+            Assert.InRange(Clock(), 105, 106);
+            Turn(run, 0f);
+            Walk(run, () => Fatals.Length > 3);
+            double burnt = Clock();
+            Assert.Equal((Fatal.BurstOnAisle, true), (Fatals[3], User.currentAisles.Exists(a => a.aisleName == Aisle.AisleName.From2To3L)));
+            Tip("Quickly reach the closest usable exit\nFollow floor lights");
+            Assert.InRange(Clock(), burnt - 7, burnt - 6.9);
         }
     }
 }
