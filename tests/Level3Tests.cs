@@ -1,7 +1,8 @@
 // Level 3, the ground collision (EG03_AFatalEncounter), played from the menu's level 3 with the player's input: the stick
 // axes and the behaviour buttons. A clean run: the belt during the taxi, out of the seat after the impact, back along the
 // left aisle past door 3 to the luggager, warned to drop his bag, on to door 4, down its slide and away to the safe area.
-// A run with the mistakes: no belt at the crash, standing in the smoke, opening door 3L onto the debris.
+// A run with the mistakes: no belt at the crash, standing in the smoke, opening door 3L onto the debris, walking back into
+// the fire between doors 2 and 3.
 using System;
 using System.Linq;
 using UnityEngine;
