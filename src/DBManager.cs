@@ -107,10 +107,7 @@ public class DBManager : MonoBehaviour
         } catch (Exception e)
         {
             semaphore.Release();
-            lock (DoOnMainThread.ExecuteOnMainThread)
-            {
-                DoOnMainThread.ExecuteOnMainThread.Enqueue(() => insertDataPP(toSave));
-            }
+            DoOnMainThread.ExecuteOnMainThread.Enqueue(() => insertDataPP(toSave));
         }
     }
 
@@ -153,13 +150,10 @@ public class DBManager : MonoBehaviour
     {
         if (e.Error == null && !e.Cancelled)
         {
-            lock (DoOnMainThread.ExecuteOnMainThread)
+            DoOnMainThread.ExecuteOnMainThread.Enqueue(() =>
             {
-                DoOnMainThread.ExecuteOnMainThread.Enqueue(() =>
-                {
-                    StartCoroutine(sendDataRoutine());
-                });
-            }
+                StartCoroutine(sendDataRoutine());
+            });
         } else
         {
             semaphore.Release();

@@ -1,19 +1,17 @@
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using UnityEngine;
 
 public class DoOnMainThread : MonoBehaviour
 {
-    public static readonly Queue<System.Action> ExecuteOnMainThread = new Queue<System.Action>();
+    public static readonly ConcurrentQueue<System.Action> ExecuteOnMainThread = new ConcurrentQueue<System.Action>();
 
     public virtual void Update()
     {
-        lock (ExecuteOnMainThread)
+        System.Action action;
+        while (ExecuteOnMainThread.TryDequeue(out action))
         {
-            while (ExecuteOnMainThread.Count > 0)
-            {
 
-                ExecuteOnMainThread.Dequeue().Invoke();
-            }
+            action.Invoke();
         }
     }
 }
