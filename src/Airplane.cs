@@ -26,17 +26,17 @@ public class Airplane {
 			}
 			// Each set covers an inclusive range, so rows 3 to 7 count as 5 rows; this total sizes
 			// seatRows before any row is built.
-			int numberOfSeatRowSets = 0;
+			int numberOfSeatRows = 0;
 			for(int seatRowSetIndex = 0; seatRowSetIndex < seatMapType.SeatRowSets.Length; seatRowSetIndex++) {
 				// A set whose ToRow is below FromRow reduces the total, and the fill loop below
 				// then writes no rows for it.
-				numberOfSeatRowSets += seatMapType.SeatRowSets[seatRowSetIndex].ToRow - seatMapType.SeatRowSets[seatRowSetIndex].FromRow + 1;
+				numberOfSeatRows += seatMapType.SeatRowSets[seatRowSetIndex].ToRow - seatMapType.SeatRowSets[seatRowSetIndex].FromRow + 1;
 			}
-			seatRows = new SeatRow[numberOfSeatRowSets];
+			seatRows = new SeatRow[numberOfSeatRows];
 			int currentSeatRow = 0;
 			for(int currentSeatRowSet = 0; currentSeatRowSet < seatMapType.SeatRowSets.Length; currentSeatRowSet++) {
 				SeatRowSetType seatRowSet = seatMapType.SeatRowSets[currentSeatRowSet];
-				for(int seatRowSetIndex = seatRowSet.FromRow; seatRowSetIndex <= seatRowSet.ToRow; seatRowSetIndex++) {
+				for(int rowNumber = seatRowSet.FromRow; rowNumber <= seatRowSet.ToRow; rowNumber++) {
 					// Reading from the seat row configuration
 					int numberOfLeftSeats = 0;
 					int numberOfMiddleSeats = 0;
@@ -52,7 +52,7 @@ public class Airplane {
 					}
 					// The seat arrays are sized from the block lengths here and filled by index in
 					// the three loops below.
-					seatRows[currentSeatRow] = new SeatRow(seatRowSetIndex, seatRowSet.SeatClass,
+					seatRows[currentSeatRow] = new SeatRow(rowNumber, seatRowSet.SeatClass,
 					                                       numberOfLeftSeats, numberOfMiddleSeats, numberOfRightSeats, 0f);
 					for(int currentSeat = 0; currentSeat < numberOfLeftSeats; currentSeat++) {
 						SeatIdentifiersType currentSeatIds = seatRowSet.SeatRowConfiguration.LeftSeatBlock[currentSeat];
@@ -64,14 +64,14 @@ public class Airplane {
 						}
 						// Row numbers are zero-padded to two digits to match scene object names,
 						// so column A in row 7 looks for "A07" and in row 12 for "A12".
-						if(seatRowSetIndex < 10) {
-							seatName += "0" + seatRowSetIndex;
+						if(rowNumber < 10) {
+							seatName += "0" + rowNumber;
 						} else {
-							seatName += seatRowSetIndex;
+							seatName += rowNumber;
 						}
 						// GameObject.Find returns null when no scene object has this name, so a
 						// Seat can hold a null gameObject.
-						seatRows[currentSeatRow].leftSeats[currentSeat] = new Seat(GameObject.Find(seatName), seatRowSetIndex,
+						seatRows[currentSeatRow].leftSeats[currentSeat] = new Seat(GameObject.Find(seatName), rowNumber,
 						                                                           currentSeatIds.SeatColumn, SeatColumnBlockType.Left);
 					}
 					for(int currentSeat = 0; currentSeat < numberOfMiddleSeats; currentSeat++) {
@@ -82,12 +82,12 @@ public class Airplane {
 						} else {
 							seatName = currentSeatIds.SeatColumn.ToString();
 						}
-						if(seatRowSetIndex < 10) {
-							seatName += "0" + seatRowSetIndex;
+						if(rowNumber < 10) {
+							seatName += "0" + rowNumber;
 						} else {
-							seatName += seatRowSetIndex;
+							seatName += rowNumber;
 						}
-						seatRows[currentSeatRow].centralSeats[currentSeat] = new Seat(GameObject.Find(seatName), seatRowSetIndex,
+						seatRows[currentSeatRow].centralSeats[currentSeat] = new Seat(GameObject.Find(seatName), rowNumber,
 						                                                              currentSeatIds.SeatColumn, SeatColumnBlockType.Central);
 					}
 					for(int currentSeat = 0; currentSeat < numberOfRightSeats; currentSeat++) {
@@ -98,12 +98,12 @@ public class Airplane {
 						} else {
 							seatName = currentSeatIds.SeatColumn.ToString();
 						}
-						if(seatRowSetIndex < 10) {
-							seatName += "0" + seatRowSetIndex;
+						if(rowNumber < 10) {
+							seatName += "0" + rowNumber;
 						} else {
-							seatName += seatRowSetIndex;
+							seatName += rowNumber;
 						}
-						seatRows[currentSeatRow].rightSeats[currentSeat] = new Seat(GameObject.Find(seatName), seatRowSetIndex,
+						seatRows[currentSeatRow].rightSeats[currentSeat] = new Seat(GameObject.Find(seatName), rowNumber,
 						                                                            currentSeatIds.SeatColumn, SeatColumnBlockType.Right);
 					}
 					currentSeatRow++;

@@ -18,7 +18,7 @@ public class DBManager : MonoBehaviour
 
     private static int saveDbIndex, startDbIndex;
 
-    private static string suffix;
+    private static string prefix;
 
     private static string saveDbIndexStr;
     private static string startDbIndexStr;
@@ -41,7 +41,7 @@ public class DBManager : MonoBehaviour
         startDbIndexStr = "startDbIndex";
         saveDbIndex = PlayerPrefs.GetInt(saveDbIndexStr, 0);
         startDbIndex = PlayerPrefs.GetInt(startDbIndexStr, 0);
-        suffix = "db_";
+        prefix = "db_";
         semaphore = new Semaphore(1, 1);
         fileName = Application.persistentDataPath + "/logData.db";
         FileInfo f = new FileInfo(fileName);
@@ -114,7 +114,7 @@ public class DBManager : MonoBehaviour
 
     private static void insertDataPP(string data)
     {
-        PlayerPrefs.SetString(suffix + string.Empty + saveDbIndex, data);
+        PlayerPrefs.SetString(prefix + saveDbIndex, data);
         saveDbIndex++;
         PlayerPrefs.SetInt(saveDbIndexStr, saveDbIndex);
         PlayerPrefs.Save();

@@ -3,8 +3,6 @@ using GooglePlayGames;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
-using Uitils = Utility;
-
 /// <summary>
 /// Shows the active or inactive panel depending on sign-in state and forwards button presses to
 /// SocialWrapper.
@@ -19,9 +17,9 @@ public class GameServiceButton : MonoBehaviour {
 
     void Start() {
         // The Android icon is always used; iosIcon is never assigned here.
-        Uitils.RecursiveSearch(transform, "ButtonImage").GetComponent<Image>().sprite = androidIcon;
-        activePanel = Uitils.RecursiveSearch(transform, "Active").gameObject;
-        deactivePanel = Uitils.RecursiveSearch(transform, "Deactive").gameObject;
+        Utility.RecursiveSearch(transform, "ButtonImage").GetComponent<Image>().sprite = androidIcon;
+        activePanel = Utility.RecursiveSearch(transform, "Active").gameObject;
+        deactivePanel = Utility.RecursiveSearch(transform, "Deactive").gameObject;
     }
 
     void Update() {

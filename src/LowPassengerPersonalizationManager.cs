@@ -27,9 +27,9 @@ public class LowPassengerPersonalizationManager : PassengerPersonalizationManage
 			if (skinnedMesh.sharedMesh.blendShapeCount==2) {
 				// The two blend weights together stay below 70, e.g. 50 for shape 1 leaves 0-20
 				// for shape 0.
-				float weight0 = Random.Range(0f, 70f);
-				skinnedMesh.SetBlendShapeWeight(1, weight0);
-				skinnedMesh.SetBlendShapeWeight(0, Random.Range(0f, 70f - weight0));
+				float weight1 = Random.Range(0f, 70f);
+				skinnedMesh.SetBlendShapeWeight(1, weight1);
+				skinnedMesh.SetBlendShapeWeight(0, Random.Range(0f, 70f - weight1));
 			} else if (skinnedMesh.sharedMesh.blendShapeCount==1) {
 				float weight0 = Random.Range(0f, 70f);
 				skinnedMesh.SetBlendShapeWeight(0, weight0);

@@ -1273,15 +1273,15 @@ public class SMFor777Incursion : SimulationManagerForEvacGame
             case EvacGameErrorManager.FatalErrorCause.BurstBecauseOfLuggager:
                 {
                     float newZPos1, newZPos2, xPos;
-                    Bounds rightBounds;
+                    Bounds aisleBounds;
                     PersonBehaviorType behaviourType;
                     // Left aisle only when the user is in From3To4L. In every other case the
                     // right-hand group is reset.
                     if (userPassenger.currentAisles.Find(x => x.aisleName == Aisle.AisleName.From3To4L) != null)
                     {
-                        GameObject crewSpawn = GameObject.Find("From3To4L");
-                        xPos = crewSpawn.transform.position.x;
-                        rightBounds = crewSpawn.GetComponent<Collider>().bounds;
+                        GameObject aisleObject = GameObject.Find("From3To4L");
+                        xPos = aisleObject.transform.position.x;
+                        aisleBounds = aisleObject.GetComponent<Collider>().bounds;
 
                         // The user is placed behind the trap collider, 1.5 m on the left here and
                         // 2.5 m on the right. The luggager and followers go back into the aisle at
@@ -1308,9 +1308,9 @@ public class SMFor777Incursion : SimulationManagerForEvacGame
                     }
                     else
                     {
-                        GameObject crewSpawn = GameObject.Find("From3To4R");
-                        xPos = crewSpawn.transform.position.x;
-                        rightBounds = crewSpawn.GetComponent<Collider>().bounds;
+                        GameObject aisleObject = GameObject.Find("From3To4R");
+                        xPos = aisleObject.transform.position.x;
+                        aisleBounds = aisleObject.GetComponent<Collider>().bounds;
 
                         userPassenger.transform.position = new Vector3(xPos, userPassenger.transform.position.y, myLuggageTrapCollider.transform.position.z - 2.5f);
                         luggagerR.transform.position = new Vector3(xPos, luggagerR.transform.position.y, luggagerR.initialSeat.gameObject.transform.position.z);
@@ -1336,7 +1336,7 @@ public class SMFor777Incursion : SimulationManagerForEvacGame
                         Vector3 passPos = passengers[i].transform.position;
 
                         if (passengers[i] != userPassenger && passengers[i] != luggagerL && passengers[i] != luggagerR && passengers[i] != follower1L && passengers[i] != follower1R && passengers[i] != follower2L && 
-                            passengers[i] != follower2R && newZPos1 < passPos.z && passPos.z < newZPos2 && rightBounds.Contains(passPos))
+                            passengers[i] != follower2R && newZPos1 < passPos.z && passPos.z < newZPos2 && aisleBounds.Contains(passPos))
                         {
                             // Passengers trapped in the zone are pushed out to the zone edges 0.5
                             // m apart, to the far side from the user. Those with z below the user

@@ -873,30 +873,30 @@ public class SMFor777OverrunEG5 : SimulationManagerForEvacGame
 					}
 
 					//Player is outside: stop the cabin fire and smoke from spreading further
-					bool deactivateLuteus = false;
+					bool destroyRest = false;
 					for (int i = cabinFire.Length - 1; i >= 0 ; i--)
 					{
-						if(deactivateLuteus && cabinFire[i])
+						if(destroyRest && cabinFire[i])
 						{
 							Destroy(cabinFire[i].gameObject);
 						} 
 						else if(i % 2 == 1 && cabinFire[i] && cabinFire[i].slowActivation >= 1f && cabinFire[i-1] && cabinFire[i-1].slowActivation >= 1f)
 						{
 							i--;
-							deactivateLuteus = true;
+							destroyRest = true;
 						}
 					}
-					deactivateLuteus = false;
+					destroyRest = false;
 					for (int i = cabinSmoke.Length - 1; i >= 0 ; i--)
 					{
-						if(deactivateLuteus && cabinSmoke[i])
+						if(destroyRest && cabinSmoke[i])
 						{
 							Destroy(cabinSmoke[i].gameObject);
 						} 
 						else if(i % 2 == 1 && cabinSmoke[i] && cabinSmoke[i].slowActivation >= 1f && cabinSmoke[i-1] && cabinSmoke[i-1].slowActivation >= 1f)
 						{
 							i--;
-							deactivateLuteus = true;
+							destroyRest = true;
 						}
 					}
 

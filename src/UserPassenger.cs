@@ -403,10 +403,10 @@ public class UserPassenger : Passenger
                                     {
                                         if (doors[i].open)
                                         {
-                                            PersonBehaviorType openOverwingDoorBehavior = new PersonBehaviorType();
-                                            openOverwingDoorBehavior.Name = "ExitOverwingDoor";
-                                            openOverwingDoorBehavior.Target = doors[i].name;
-                                            avaiableBehaviors.Add(openOverwingDoorBehavior);
+                                            PersonBehaviorType exitOverwingDoorBehavior = new PersonBehaviorType();
+                                            exitOverwingDoorBehavior.Name = "ExitOverwingDoor";
+                                            exitOverwingDoorBehavior.Target = doors[i].name;
+                                            avaiableBehaviors.Add(exitOverwingDoorBehavior);
                                         }
                                         else
                                         {
@@ -437,12 +437,10 @@ public class UserPassenger : Passenger
                             }
                             else
                             {
-                                // The action is a push to the right, even though the variable
-                                // reuses the left-side name.
-                                PersonBehaviorType pushLeftBehavior = new PersonBehaviorType();
-                                pushLeftBehavior.Name = "Push";
-                                pushLeftBehavior.Target = "Right";
-                                avaiableBehaviors.Add(pushLeftBehavior);
+                                PersonBehaviorType pushRightBehavior = new PersonBehaviorType();
+                                pushRightBehavior.Name = "Push";
+                                pushRightBehavior.Target = "Right";
+                                avaiableBehaviors.Add(pushRightBehavior);
                             }
                         }
                         else if (IsOnLeftSeat() || IsOnCentralSeat())
@@ -464,10 +462,10 @@ public class UserPassenger : Passenger
                                     {
                                         if (doors[i].open)
                                         {
-                                            PersonBehaviorType openOverwingDoorBehavior = new PersonBehaviorType();
-                                            openOverwingDoorBehavior.Name = "ExitOverwingDoor";
-                                            openOverwingDoorBehavior.Target = doors[i].name;
-                                            avaiableBehaviors.Add(openOverwingDoorBehavior);
+                                            PersonBehaviorType exitOverwingDoorBehavior = new PersonBehaviorType();
+                                            exitOverwingDoorBehavior.Name = "ExitOverwingDoor";
+                                            exitOverwingDoorBehavior.Target = doors[i].name;
+                                            avaiableBehaviors.Add(exitOverwingDoorBehavior);
                                         }
                                         else
                                         {
@@ -697,7 +695,7 @@ public class UserPassenger : Passenger
     }
 
     /// <summary>
-    /// Method to define the track behavior from the elevaid.pbrl
+    /// Method to define the track behavior from the scenario XML
     /// </summary>
     /// <param name="personBehavior">avatar behavior definition</param>
     public override void SetTrackBehavior(PersonBehaviorType personBehavior)
@@ -728,7 +726,7 @@ public class UserPassenger : Passenger
     }
 
     /// <summary>
-    /// Method to calculate a behavior tracked by the user, considering sequence and choice behavior elements contained on the .pbrl file
+    /// Method to calculate a behavior tracked by the user, considering sequence and choice behavior elements contained in the complex behavior XML files
     /// </summary>
     private void CalculateBehaviors()
     {
