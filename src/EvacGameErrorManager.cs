@@ -425,7 +425,7 @@ public class EvacGameErrorManager : MonoBehaviour {
         // The tip and icon are chosen before the scene coroutine starts. DrawNewGUI reads these
         // fields every frame once visualizeMessage turns true.
         actualString = safetyTips[(int)cause];
-        actualSprite = fatalSprites[(int)cause] as Sprite;
+        actualSprite = fatalSprites[(int)cause];
         switch (cause) {
 
         case FatalErrorCause.NoSeatBelt:

@@ -515,7 +515,7 @@ public class GarmentManager : MonoBehaviour
 
 		if (baseColor == BaseColor.Purple) {
 			if (gender == Gender.Male) {
-				if ((int)garment == (int)Garment.Top) {
+				if (garment == Garment.Top) {
 					garmentColor.s = Random.Range (baseColorSMins [(int)baseColor], (baseColorSMaxs [(int)baseColor]) / 2);
 					garmentColor.b = Random.Range (baseColorBMins [(int)baseColor], (baseColorBMaxs [(int)baseColor]) / 2);
 				} else {

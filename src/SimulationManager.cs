@@ -515,7 +515,7 @@ public class SimulationManager : MonoBehaviour
                 // Expected frequencies are percentages, hence /100. Example: an expected 25 with 3
                 // of 11 observed gives (3/11 - 0.25)^2 / 0.25. An expected frequency of 0 divides
                 // by zero here.
-                testError += Mathf.Pow((float)(observedFrequency / totalFrequency - passengerModelExpectedFrequencies[j] / 100), 2) / (float)(passengerModelExpectedFrequencies[j] / 100);
+                testError += Mathf.Pow(observedFrequency / totalFrequency - passengerModelExpectedFrequencies[j] / 100, 2) / (passengerModelExpectedFrequencies[j] / 100);
             }
             if (testError < minError)
             {
@@ -601,7 +601,7 @@ public class SimulationManager : MonoBehaviour
             // event, so the part already flown is not counted.
             if (i - 1 == currentSpeedEvent)
             {
-                firstSpeed = (float)(speed * 1000) / 3600;
+                firstSpeed = speed * 1000 / 3600;
                 time = (float)(emergencyScenario.DynamicData.SettingTracks.SpeedTrack.SpeedEvent[i].TimeStamp.Subtract(currentTime).TotalSeconds);
             }
             else

@@ -67,7 +67,7 @@ public class TakeAndWearLifeVestBehavior : ElevaidBehavior {
 			removeAudioSource = true;
 		}
 		if(myAudioSource) { 
-			myAudioSource.clip = (AudioClip)Resources.Load<AudioClip>("Sounds/LifeVest/TakePutOnLifeVest");
+			myAudioSource.clip = Resources.Load<AudioClip>("Sounds/LifeVest/TakePutOnLifeVest");
 			myAudioSource.volume = 0.1f;
 			myAudioSource.loop = false;
 		}

@@ -32,7 +32,7 @@ public class UnfastenSeatBeltBehavior : ElevaidBehavior {
 		} else if(myCharacter is UserPassenger) {
 			movementDelay = 0;
 			myAudioSource = GetComponent<AudioSource>();
-			myAudioSource.clip = (AudioClip)Resources.Load<AudioClip>("Sounds/Plane/SeatBeltsOpen");
+			myAudioSource.clip = Resources.Load<AudioClip>("Sounds/Plane/SeatBeltsOpen");
 			myAudioSource.loop = false;
 		}
 	}

@@ -16,7 +16,7 @@ public class WarnLuggagerBehavior : ElevaidBehavior {
 	}
 
 	IEnumerator WarnAndDrop() {
-		myAudioSource.clip = (AudioClip)Resources.Load<AudioClip>("Sounds/EvacGameSounds/Shared/English/User_WarnLuggager");
+		myAudioSource.clip = Resources.Load<AudioClip>("Sounds/EvacGameSounds/Shared/English/User_WarnLuggager");
 		myAudioSource.loop = false;
 		myAudioSource.Play();
 
