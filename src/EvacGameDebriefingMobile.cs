@@ -89,7 +89,7 @@ public class EvacGameDebriefingMobile : MonoBehaviour
 				errorDescriptions += EvacGameErrorManager.errorManagerInstance.GetFatalErrorMessage((EvacGameErrorManager.FatalErrorCause)i) + "\n";
 				errorMultipliers += "x" + EvacGameLogger.loggerInstance.fatalErrors[i] + "\n";
 				// Each fatal error is listed at 15 seconds; e.g. x3 is shown as "+45".
-				errorPenalties += "+" + (EvacGameLogger.loggerInstance.fatalErrors[i] * 15) + "\n";
+				errorPenalties += "+" + (EvacGameLogger.loggerInstance.fatalErrors[i] * EvacGameLogger.fatalPenality) + "\n";
 				index++;
 			}
 		}
@@ -105,7 +105,7 @@ public class EvacGameDebriefingMobile : MonoBehaviour
 				errorDescriptions += EvacGameErrorManager.errorManagerInstance.GetNonFatalErrorMessage((EvacGameErrorManager.NonFatalErrorCause)i) + "\n";
 				errorMultipliers += "x" + EvacGameLogger.loggerInstance.nonFatalErrors[i] + "\n";
 				// Each non-fatal error is listed at 5 seconds.
-				errorPenalties += "+" + (EvacGameLogger.loggerInstance.nonFatalErrors[i] * 5) + "\n";
+				errorPenalties += "+" + (EvacGameLogger.loggerInstance.nonFatalErrors[i] * EvacGameLogger.nonFatalPenality) + "\n";
 				nonFatalIndex++;
 			}
 		}

@@ -126,7 +126,7 @@ public class SMForA320UnplannedDitchingEG6bis : SimulationManagerForEvacGame {
                 if ((currentTime.Subtract(initialTime)).TotalSeconds < 50) {
                     // From 45 to 50 s the simulation clock runs at a third of its speed, so this 5
                     // s window lasts about 15 s of real time for the player to fasten the belt.
-                    simulationClockSpeed = 0.33333334f;
+                    simulationClockSpeed = 1f / 3f;
 
                     // The belt check repeats every frame of the window, so GameOver can be called
                     // on several frames until the clock moves past 50 s or stops.
